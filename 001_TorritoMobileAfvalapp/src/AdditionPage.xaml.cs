@@ -1,0 +1,19 @@
+using Xamarin.Forms;
+
+using Torrito.Mobile.Afvalapp.ViewModels;
+using Torrito.Mobile.Afvalapp.Resources;
+using Torrito.Mobile.Afvalapp.Models;
+
+namespace Torrito.Mobile.Afvalapp
+{
+    public partial class AdditionPage : ContentPage
+    {
+        /// <summary>
+        /// Sets no BindingContext; the XAML bindings resolve only once a caller assigns one.
+        /// </summary>
+        public AdditionPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace Torrito.Mobile.Afvalapp
+{
+    public partial class PushCheckPage : ContentPage
+    {
+        
+    }
+}

@@ -1,0 +1,18 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Torrito.Mobile.Afvalapp
+{
+    [XamlFilePath("Pages/PushCheckPage.xaml")]
+    public partial class PushCheckPage : ContentPage
+    {
+        /// <summary>
+        /// Code-behind only builds the layout; the page has no other logic here.
+        /// </summary>
+        public PushCheckPage ()
+        {
+            // Must run first so XAML-defined elements exist before use.
+            InitializeComponent();
+        }
+    }
+}

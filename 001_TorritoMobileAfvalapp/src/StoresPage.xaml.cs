@@ -1,0 +1,31 @@
+using Torrito.Mobile.Afvalapp.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using FormsToolkit;
+using Torrito.Mobile.Afvalapp.Infrastructure.Extensions;
+using Torrito.Mobile.Afvalapp.Helpers;
+using Torrito.Mobile.Afvalapp.Helpers.UI;
+
+namespace Torrito.Mobile.Afvalapp
+{
+    public partial class StoresPage : ContentPage
+    {
+        /// <summary>
+        /// Visibility of the list, empty message and loading overlay comes entirely from bindings
+        /// in the XAML.
+        /// </summary>
+        public StoresPage()
+        {
+            InitializeComponent();
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            // Clearing the selection lets the same store be tapped again after returning; ListView
+            // raises no selection change for an already selected item.
+            ListViewStores.SelectedItem = null;
+        }
+
+    }
+}

@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Torrito.Mobile.Afvalapp.Resx;
+using Microsoft.AppCenter.Analytics;
+using Xamarin.Forms;
+using Torrito.Mobile.Afvalapp.Helpers;
+
+namespace Torrito.Mobile.Afvalapp
+{
+    /// <summary>
+    /// Legend for the drop-off map: one row per container type plus the home marker on top.
+    /// </summary>
+    public class WasteDisposalLegendPageModel : BasePageModel
+    {
+        List<object> _items;
+        public List<object> Items
+        {
+            get 
+            {
+                return _items;
+            }
+            set 
+            {
+                if (Equals(_items, value))
+                    return;
+                
+                _items = value;
+                RaisePropertyChanged(nameof(Items));
+            }
+        }
+
+        public WasteDisposalLegendPageModel()
+        {
+            var platformImageName = string.Empty;
+            // Android image names carry a "map_" prefix; other platforms use the bare name.
+            if (Device.RuntimePlatform == Device.Android)                
+                platformImageName = "map_";
+            
+            var itemList = new List<object> 
+            {
+                new { Image = "Maps/" + platformImageName + "blik", Title = AppResources.WasteTypeCan },
+                new { Image = "Maps/" + platformImageName + "gft", Title = AppResources.WasteTypeBio },
+                new { Image = "Maps/" + platformImageName + "glas", Title = AppResources.WasteTypeGlass },
+                new { Image = "Maps/" + platformImageName + "papier", Title = AppResources.WasteTypePaper },
+                new { Image = "Maps/" + platformImageName + "pmd", Title = AppResources.WasteTypePlastic },
+                new { Image = "Maps/" + platformImageName + "rest", Title = AppResources.WasteTypeGeneral },
+                new { Image = "Maps/" + platformImageName + "textiel", Title = AppResources.WasteTypeTextile },
+                new { Image = "Maps/" + platformImageName + "luiersinco", Title = AppResources.WasteTypeDiapers }
+            };
+            
+            // Sorted by localized title so the order follows the current language; the home entry
+            // is inserted afterwards so it always stays first.
+            Items = itemList.OrderBy(o => ((dynamic)o).Title).ToList();
+            Items.Insert(0, new { Image = $"Maps/" + platformImageName + "home", Title = AppResources.YourZipcode }  );
+        }
+
+        protected override void ViewIsAppearing(object sender, EventArgs e)
+        {
+            base.ViewIsAppearing(sender, e);
+
+            Analytics.TrackEvent("Waste disposal legend opened", new Dictionary<string, string> {{ "RegionKey", Settings.RegionKey }});
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using Torrito.Mobile.Afvalapp.Interfaces;
+
+namespace Torrito.Mobile.Afvalapp.Droid.DependencyServices
+{
+    public class BaseUrl : IBaseUrl
+    {
+        public string Get()
+        {
+            // Points a WebView at files bundled in the Assets folder.
+            return "file:///android_asset/";
+        }
+    }
+}
