@@ -1,27 +1,29 @@
-using System.Threading.Tasks;
-using Akavache;
 using Refit;
+using Torrito.Mobile.Afvalapp.Models;
+using System.Threading.Tasks;
 
 namespace Torrito.Mobile.Afvalapp
 {
+    /// <summary>
+    /// INotificationsApi.cs
+    /// </summary>
+    [Headers("Accept: application/json")]
     public interface INotificationsApi
     {
         /// <summary>
-        /// Refit fills the route placeholder from the argument of the same name.
+        /// installId has no route token, so Refit sends it as a query parameter, as GetAlarm does
+        /// too.
         /// </summary>
-        [Get("/installations/{installId}")]
+        [Get("/api/v1/registrations")]
         Task<Installation> GetInstallation(string installId);
 
-        [Get("/installations/{installId}/alarm")]
-        Task<Models.Alarm> GetAlarm(string installId);
+        [Get("/api/v1/alarms")]
+        Task<Alarm> GetAlarm(string installId);
 
-        [Post("/registrations")]
-        Task<DeviceRegistration> Register([Body]Installation installation);
+        [Post("/api/v1/registrations")]
+        Task<DeviceRegistration> Register([Body] Installation installation);
 
-        /// <summary>
-        /// The alarm is sent as the request body and the reply is read as a plain string.
-        /// </summary>
-        [Post("/installations/alarm")]
-        Task<string> SaveAlarm(Models.Alarm alarm);
+        [Post("/api/v1/alarms")]
+        Task<string> SaveAlarm([Body] Alarm alarm);
     }
 }

@@ -1,40 +1,46 @@
-using System;
-using System.Collections.Generic;
-using System.Net.Http;
-using System.Threading.Tasks;
-using Torrito.Mobile.Afvalapp.Models;
 using Refit;
+using Torrito.Mobile.Afvalapp.Models;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace Torrito.Mobile.Afvalapp
 {
+    /// <summary>
+    /// INsiApi.cs
+    /// </summary>
+    [Headers("Accept: application/json")]
     public interface INsiApi
     {
-		/// <summary>
-		/// Placeholders are lowercase while the parameters are camelCase; Refit matches the
-		/// argument to the route segment.
-		/// </summary>
-		[Get("/nsi/addition/{zipcode}/{housenr}")]
-		Task<List<String>> GetAdditions(string zipCode, int houseNr);
+        /// <summary>
+        /// zipCode and houseNr are not in the route, so both go into the query string.
+        /// </summary>
+        [Get("/api/v1/civilians/additions")]
+        Task<List<string>> GetAdditions(string zipCode, int houseNr);
 
-        [Post("/users/validate")]
-        Task<Models.Civilian> VerifyCivilian(Models.Civilian civilianToValidate);
+        [Post("/api/v1/civilians/verify")]
+        Task<Civilian> VerifyCivilian([Body] Civilian civilianToValidate);
 
-        [Get("/nsi/waste/calendars")]
-		Task<List<Models.WasteCalendar>> GetWasteCalendars();
+        [Get("/api/v1/wastecalendars")]
+        Task<List<WasteCalendar>> GetWasteCalendars();
 
         /// <summary>
-        /// Same data as the unfiltered call, limited to one calendar year.
+        /// year replaces the {year} path segment here instead of being a query value.
         /// </summary>
-        [Get("/nsi/waste/calendars/{year}")]
-        Task<List<Models.WasteCalendar>> GetWasteCalendarsByYear(int year);
+        [Get("/api/v1/wastecalendars/{year}")]
+        Task<List<WasteCalendar>> GetWasteCalendarsByYear(int year);
 
-        [Get("/nsi/waste/calendartypes/{objectcode}/{year}")]
-		Task<List<WasteCalendarType>> GetWasteCalendarTypes(string objectCode, int year);
+        /// <summary>
+        /// objectCode and year are query values on this route, unlike the path segment in
+        /// GetWasteCalendarsByYear.
+        /// </summary>
+        [Get("/api/v1/wastecalendars/types")]
+        Task<List<WasteCalendarType>> GetWasteCalendarTypes(string objectCode, int year);
 
-		[Get("/nsi/waste/collections")]
-		Task<List<Models.WasteCollection>> GetWasteCollections();
+        [Get("/api/v1/wastecollections")]
+        Task<List<WasteCollection>> GetWasteCollections();
 
-		[Get("/nsi/waste/disposals")]
-		Task<List<Models.WasteDisposal>> GetWasteDisposals();
+        [Get("/api/v1/wastedisposals")]
+        Task<List<WasteDisposal>> GetWasteDisposals();
+
     }
 }

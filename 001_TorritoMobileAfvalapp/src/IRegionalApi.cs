@@ -1,65 +1,70 @@
-using System;
+using Refit;
+using Torrito.Mobile.Afvalapp.Models;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Torrito.Mobile.Afvalapp.Models;
-using Refit;
 
 namespace Torrito.Mobile.Afvalapp
 {
-	public interface IRegionalApi
-	{
-        [Get("/nsi/regional/texts/{language}")]
-        Task<List<ApplicationText>> GetTexts(string language);
+    [Headers("Accept: application/json")]
+    public interface IRegionalApi
+    {
+        /// <summary>
+        /// The language is sent as a query value on every call and is en-US when the caller passes
+        /// none.
+        /// </summary>
+        [Get("/api/v1/texts")]
+        Task<List<ApplicationText>> GetTexts(string language = "en-US");
 
-		/// <summary>
-		/// The placeholder is capitalised unlike the others; it is filled from the enum argument.
-		/// </summary>
-		[Get("/nsi/regional/texts/{Type}/{language}")]
-        Task<List<ApplicationText>> GetTextsByType(ApplicationTextType type, string language);
+        /// <summary>
+        /// Same route as GetTexts; type is added as an extra query value to filter the result.
+        /// </summary>
+        [Get("/api/v1/texts")]
+        Task<List<ApplicationText>> GetTextsByType(ApplicationTextType type, string language = "en-US");
 
-        [Get("/nsi/regional/parks/{language}")]
-		Task<List<Park>> GetParks(string language);
 
-		[Get("/nsi/regional/regions")]
-		Task<Models.Region> GetRegion();
+        [Get("/api/v1/parks")]
+        Task<List<Park>> GetParks(string language = "en-US");
 
-        [Get("/nsi/regional/stores/{language}")]
-        Task<List<Store>> GetStores(string language);
+        [Get("/api/v1/regions")]
+        Task<Region> GetRegion();
 
-        [Get("/nsi/regional/news/{id}/{language}")]
-		Task<Models.News> GetNewsById(long id, string language);
+        [Get("/api/v1/stores")]
+        Task<List<Store>> GetStores(string language = "en-US");
 
-        [Get("/nsi/regional/news/{language}")]
-		Task<List<Models.News>> GetNews(string language);
+        [Get("/api/v1/news/{id}")]
+        Task<News> GetNewsById(long id, string language = "en-US");
 
-		[Get("/nsi/regional/tips/{language}")]
-		Task<List<Models.Tip>> GetTips(string language);
+        [Get("/api/v1/news")]
+        Task<List<News>> GetNews(string language = "en-US");
 
-		[Get("/nsi/regional/wastes/{language}")]
-		Task<List<Models.WasteItem>> GetWasteItems(string language);
+        [Get("/api/v1/tips")]
+        Task<List<Tip>> GetTips(string language = "en-US");
 
-        [Get("/nsi/settings")]
+        [Get("/api/v1/wasteitems")]
+        Task<List<WasteItem>> GetWasteItems(string language = "en-US");
+
+        [Get("/api/v1/settings")]
         Task<NsiSettings> GetNsiSettings();
 
-		/// <summary>
-		/// Returns the raw response, so the caller reads the status itself instead of a parsed
-		/// model.
-		/// </summary>
-		[Post("/nsi/appusagelog")]
-		Task<HttpResponseMessage> SendAppUsageLog(Models.AppUsage appUsageEntry);
+        /// <summary>
+        /// Returns the raw response, so Refit does not throw on an error status and the caller must
+        /// check it.
+        /// </summary>
+        [Post("/api/v1/logs/appusage")]
+        Task<HttpResponseMessage> SendAppUsageLog(AppUsage appUsageEntry);
 
-		[Get("/nsi/regional/userreportcategories/{cityId}/{language}")]
-		Task<List<Models.UserReportCategory>> GetUserReportCategories(long cityId, string language);
+        [Get("/api/v1/userreportcategories/{cityId}")]
+        Task<List<UserReportCategory>> GetUserReportCategories(long cityId, string language = "en-US");
 
-		[Post("/nsi/regional/userreports")]
-		Task<Models.UserReport> SendUserReport(Models.UserReport userReport);
+        [Post("/api/v1/userreports")]
+        Task<UserReport> SendUserReport([Body] UserReport userReport);
 
-		/// <summary>
-		/// All four segments are required, so empty strings would produce empty path segments.
-		/// </summary>
-		[Get("/nsi/regional/userreports/{objectcode}/{subjectCode}/{yearFilter}/{language}")]
-		Task<List<Models.UserReport>> GetUserReports(string objectcode, string subjectCode,
-			int yearFilter, string language);
-	}
+        /// <summary>
+        /// objectcode and subjectCode fill the path. yearFilter and language go into the query, and
+        /// 0 is sent when no year is given.
+        /// </summary>
+        [Get("/api/v1/userreports/{objectcode}/{subjectCode}")]
+        Task<List<UserReport>> GetUserReports(string objectcode, string subjectCode, int yearFilter = 0, string language = "en-US");
+    }
 }

@@ -37,7 +37,7 @@ namespace Torrito.Mobile.Afvalapp.Models
 				{
 					return AppResources.WasteTypePlastic;
 				}
-				else if (this.PickupType == WasteCalendarType.General)
+				else if (this.PickupType == WasteCalendarType.GeneralWaste)
 				{
 					return AppResources.WasteTypeGeneral;
 				}

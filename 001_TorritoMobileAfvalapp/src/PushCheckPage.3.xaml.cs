@@ -1,9 +1,0 @@
-using Xamarin.Forms;
-
-namespace Torrito.Mobile.Afvalapp
-{
-    public partial class PushCheckPage : ContentPage
-    {
-        
-    }
-}
