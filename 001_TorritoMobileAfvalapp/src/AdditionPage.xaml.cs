@@ -1,7 +1,5 @@
 using Xamarin.Forms;
 
-using Torrito.Mobile.Afvalapp.ViewModels;
-using Torrito.Mobile.Afvalapp.Resources;
 using Torrito.Mobile.Afvalapp.Models;
 
 namespace Torrito.Mobile.Afvalapp

@@ -178,7 +178,7 @@ namespace Torrito.Mobile.Afvalapp
             }
         }
 
-        private async Task<Region> GetRemoteRegionInfoAsync()
+        private async Task<Models.Region> GetRemoteRegionInfoAsync()
         {
             try
             {

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 
 namespace Torrito.Mobile.Afvalapp
@@ -10,17 +11,17 @@ namespace Torrito.Mobile.Afvalapp
         /// <summary>
         /// Nsi Api server used for retrieving calendar objects
         /// </summary>
-        public const string NsiApiBaseUrl = "https://app.wastecollection.example/nsi";
+        public static string NsiApiBaseUrl => ApiHost("https://app.wastecollection.example/nsi");
 
         /// <summary>
         /// Regional Api server, used everywhere else than calendar
         /// </summary>
-        public const string RegionalApiBaseUrl = "https://app.wastecollection.example/regional";
+        public static string RegionalApiBaseUrl => ApiHost("https://app.wastecollection.example/regional");
 
         /// <summary>
         /// Url for sending registration and receiving changes
         /// </summary>
-        public const string NotificationApiBaseUrl = "https://app.wastecollection.example/notifications";
+        public static string NotificationApiBaseUrl => ApiHost("https://app.wastecollection.example/notifications");
 
         /// <summary>
         /// Duration in hours that a cached Regional api can be used 
@@ -46,5 +47,15 @@ namespace Torrito.Mobile.Afvalapp
         /// because mixing with int widens the comparison. At most six waste items are listed.
         /// </summary>
         public const uint MaxWasteItemsInCalendarList = 6u;
+
+        /// <summary>
+        /// The setting TORRITO_API_URL, when set, replaces the scheme and host of an API base url;
+        /// "http://127.0.0.1:5080" turns ".../nsi" into "http://127.0.0.1:5080/nsi".
+        /// </summary>
+        static string ApiHost(string baseUrl)
+        {
+            var host = Environment.GetEnvironmentVariable("TORRITO_API_URL");
+            return string.IsNullOrEmpty(host) ? baseUrl : host.TrimEnd('/') + new Uri(baseUrl).AbsolutePath;
+        }
     }
 }

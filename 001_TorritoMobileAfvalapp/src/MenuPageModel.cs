@@ -122,7 +122,7 @@ namespace Torrito.Mobile.Afvalapp
         {
             try
             {
-                var region = await BlobCache.LocalMachine.GetObject<Region>("region");
+                var region = await BlobCache.LocalMachine.GetObject<Models.Region>("region");
                 // With no cached region the menu is left unchanged, keeping the previous list or
                 // none.
                 if (region == null) return;

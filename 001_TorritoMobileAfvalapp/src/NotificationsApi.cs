@@ -15,24 +15,27 @@ namespace Torrito.Mobile.Afvalapp
 
         HttpClient _httpClient;
 
+        // The models carry Newtonsoft.Json attributes, so Refit (de)serializes with Newtonsoft.Json.
+        static readonly RefitSettings RefitSettings = new RefitSettings(new NewtonsoftJsonContentSerializer());
+
         /// <summary>
         /// Each call wraps the one shared client in a new Refit proxy.
         /// </summary>
-        public Task<Alarm> GetAlarm(string installId) => RestService.For<INotificationsApi>(CreateClient()).GetAlarm(installId);
+        public Task<Alarm> GetAlarm(string installId) => RestService.For<INotificationsApi>(CreateClient(), RefitSettings).GetAlarm(installId);
 
         public Task<Installation> GetInstallation(string installId)
         {
-            return RestService.For<INotificationsApi>(CreateClient()).GetInstallation(installId);
+            return RestService.For<INotificationsApi>(CreateClient(), RefitSettings).GetInstallation(installId);
         }
 
         public Task<DeviceRegistration> Register(Installation installation)
         {
-            return RestService.For<INotificationsApi>(CreateClient()).Register(installation);
+            return RestService.For<INotificationsApi>(CreateClient(), RefitSettings).Register(installation);
         }
 
         public Task<string> SaveAlarm(Alarm alarm)
         {
-            return RestService.For<INotificationsApi>(CreateClient()).SaveAlarm(alarm);
+            return RestService.For<INotificationsApi>(CreateClient(), RefitSettings).SaveAlarm(alarm);
         }
 
 
@@ -47,7 +50,7 @@ namespace Torrito.Mobile.Afvalapp
             {
                 _httpClient = new HttpClient
                 {
-                    BaseAddress = new Uri("https://app.wastecollector.example/notifications"),
+                    BaseAddress = new Uri(Constants.NotificationApiBaseUrl),
                     Timeout = TimeSpan.FromSeconds(60)
                 };
 
@@ -57,7 +60,7 @@ namespace Torrito.Mobile.Afvalapp
                 // ObjectCode "A1" and card "42", the header carries the Base64 of "A1:42".
                 var byteArray = Encoding.UTF8.GetBytes(Settings.ObjectCode + ":" + Settings.WasteCardNr);
                 _httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(byteArray));
-                _httpClient.DefaultRequestHeaders.Add("API_KEY", "YOUR_NOTIFICATIONS_API_KEY");
+                _httpClient.DefaultRequestHeaders.Add("API_KEY", ApiKeys.NotificationApiKey);
             }
             return _httpClient;
         }

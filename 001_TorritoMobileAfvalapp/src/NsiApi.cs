@@ -16,23 +16,26 @@ namespace Torrito.Mobile.Afvalapp
 
         HttpClient _httpClient;
 
+        // The models carry Newtonsoft.Json attributes, so Refit (de)serializes with Newtonsoft.Json.
+        static readonly RefitSettings RefitSettings = new RefitSettings(new NewtonsoftJsonContentSerializer());
+
         public async Task<List<WasteCollection>> GetWasteCollections()
         {
             // Every method builds a fresh Refit proxy but shares the cached client and its default
             // headers.
-            var result = RestService.For<INsiApi>(CreateClient());
+            var result = RestService.For<INsiApi>(CreateClient(), RefitSettings);
             return await result.GetWasteCollections();
         } 
 
         public async Task<List<WasteCalendarType>> GetWasteCalendarTypes(string objectCode, int year)
         {
-            var result = RestService.For<INsiApi>(CreateClient());
+            var result = RestService.For<INsiApi>(CreateClient(), RefitSettings);
             return await result.GetWasteCalendarTypes(objectCode, year);
         }
 
         public async Task<List<string>> GetAdditions(string zipCode, int houseNr)
         {
-            var result = RestService.For<INsiApi>(CreateClient());
+            var result = RestService.For<INsiApi>(CreateClient(), RefitSettings);
             return await result.GetAdditions(zipCode, houseNr);
         }
 
@@ -45,7 +48,7 @@ namespace Torrito.Mobile.Afvalapp
         {
             try
             {
-                var result = RestService.For<INsiApi>(CreateUnauthenticatedClient());
+                var result = RestService.For<INsiApi>(CreateUnauthenticatedClient(), RefitSettings);
                 return await result.VerifyCivilian(civilianToValidate);
             }
             catch (ApiException)
@@ -56,19 +59,19 @@ namespace Torrito.Mobile.Afvalapp
 
         public async Task<List<WasteCalendar>> GetWasteCalendarsByYear(int year)
         {
-            var result = RestService.For<INsiApi>(CreateClient());
+            var result = RestService.For<INsiApi>(CreateClient(), RefitSettings);
             return await result.GetWasteCalendarsByYear(year);
         }
 
         public async Task<List<WasteCalendar>> GetWasteCalendars()
         {
-            var result = RestService.For<INsiApi>(CreateClient());
+            var result = RestService.For<INsiApi>(CreateClient(), RefitSettings);
             return await result.GetWasteCalendars();
         }
 
         public async Task<List<WasteDisposal>> GetWasteDisposals()
         {
-            var result = RestService.For<INsiApi>(CreateClient());
+            var result = RestService.For<INsiApi>(CreateClient(), RefitSettings);
             return await result.GetWasteDisposals();
         }
 
@@ -80,13 +83,13 @@ namespace Torrito.Mobile.Afvalapp
             // Authorization header, whatever state the shared client is in.
             var httpClient = new HttpClient
             {
-                BaseAddress = new Uri("https://app.wastecollector.example/nsi"),
+                BaseAddress = new Uri(Constants.NsiApiBaseUrl),
                 Timeout = TimeSpan.FromSeconds(60)
             };
 
             httpClient.DefaultRequestHeaders.Accept.Clear();
             httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-            httpClient.DefaultRequestHeaders.Add("API_KEY", "YOUR_NSI_API_KEY");
+            httpClient.DefaultRequestHeaders.Add("API_KEY", ApiKeys.NsiApiKey);
             return httpClient;
         }
 
@@ -100,7 +103,7 @@ namespace Torrito.Mobile.Afvalapp
             {
                 _httpClient = new HttpClient
                 {
-                    BaseAddress = new Uri("https://app.wastecollector.example/nsi"),
+                    BaseAddress = new Uri(Constants.NsiApiBaseUrl),
                     Timeout = TimeSpan.FromSeconds(60)
                 };
 
@@ -108,7 +111,7 @@ namespace Torrito.Mobile.Afvalapp
                 _httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 var byteArray = Encoding.UTF8.GetBytes(Settings.ObjectCode + ":" + Settings.WasteCardNr);
                 _httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(byteArray));
-                _httpClient.DefaultRequestHeaders.Add("API_KEY", "YOUR_NSI_API_KEY");
+                _httpClient.DefaultRequestHeaders.Add("API_KEY", ApiKeys.NsiApiKey);
             }
             return _httpClient;
         }

@@ -1,4 +1,3 @@
-using Torrito.Mobile.Afvalapp.Services.Afval;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -75,7 +75,7 @@ namespace Torrito.Mobile.Afvalapp
 				command.Execute(null);
 		}
 
-		public Command OnTap => new Command(delegate { Execute(Command); });
+		public Command OnTap => new Command(() => Execute(Command));
 
 		public PreferencesView()
 		{

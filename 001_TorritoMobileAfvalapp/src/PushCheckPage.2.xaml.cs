@@ -1,5 +1,4 @@
 using Torrito.Mobile.Afvalapp.Helpers;
-using Torrito.Mobile.Afvalapp.ViewModels.Pages;
 using Xam.Behaviors;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -8,15 +7,6 @@ namespace Torrito.Mobile.Afvalapp
 {
     public partial class PushCheckPage : ContentPage
     {
-        public PushCheckPage(PushCheckViewModel viewModel)
-        {
-            // Builds the view tree in code; the cells bind by path, so they resolve once
-            // BindingContext is set.
-            InitializeComponent();
-
-            BindingContext = viewModel;
-        }
-
         private void InitializeComponent()
         {
             Title = Translate("TitlePushCheckPage");

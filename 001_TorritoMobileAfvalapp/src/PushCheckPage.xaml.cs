@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Torrito.Mobile.Afvalapp
 {
-    [XamlFilePath("Pages/PushCheckPage.xaml")]
     public partial class PushCheckPage : ContentPage
     {
         /// <summary>

@@ -16,27 +16,30 @@ namespace Torrito.Mobile.Afvalapp
     {
         HttpClient _httpClient;
 
+        // The models carry Newtonsoft.Json attributes, so Refit (de)serializes with Newtonsoft.Json.
+        static readonly RefitSettings RefitSettings = new RefitSettings(new NewtonsoftJsonContentSerializer());
+
         public async Task<List<Park>> GetParks(string language)
         {
-            var result = RestService.For<IRegionalApi>(CreateClient());
+            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
             return await result.GetParks(language);
         }
         public async Task<List<News>> GetNews(string language)
         {
-            var result = RestService.For<IRegionalApi>(CreateClient());
+            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
             return await result.GetNews(language);
         }
 
         public async Task<News> GetNewsById(long id, string language)
         {
-            var result = RestService.For<IRegionalApi>(CreateClient());
+            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
             return await result.GetNewsById(id, language);
 
         }
 
         public async Task<List<Store>> GetStores(string language)
         {
-            var result = RestService.For<IRegionalApi>(CreateClient());
+            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
             return await result.GetStores(language);
         }
         /// <summary>
@@ -45,50 +48,50 @@ namespace Torrito.Mobile.Afvalapp
         /// </summary>
         public async Task<List<ApplicationText>> GetTexts(string language = "en-US")
         {
-            var result = RestService.For<IRegionalApi>(CreateClient());
+            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
             return await result.GetTexts(language);
         }
 
         public async Task<List<ApplicationText>> GetTextsByType(ApplicationTextType type, string language = "en-US")
         {
-            var result = RestService.For<IRegionalApi>(CreateClient());
+            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
             return await result.GetTextsByType(type, language);
         }
 
         public async Task<List<Tip>> GetTips(string language = "en-US")
         {
-            var result = RestService.For<IRegionalApi>(CreateClient());
+            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
             return await result.GetTips(language);
         }
 
         public async Task<Region> GetRegion()
         {
-            var result = RestService.For<IRegionalApi>(CreateClient());
+            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
             return await result.GetRegion();
         }
 
         public async Task<List<WasteItem>> GetWasteItems(string language = "en-US")
         {
-            var result = RestService.For<IRegionalApi>(CreateClient());
+            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
             return await result.GetWasteItems(language);
         }
 
         public async Task<NsiSettings> GetNsiSettings()
         {
-            var result = RestService.For<IRegionalApi>(CreateClient());
+            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
             return await result.GetNsiSettings();
         }
 
         public async Task<HttpResponseMessage> SendAppUsageLog(AppUsage appUsageEntry)
         {
-            var result = RestService.For<IRegionalApi>(CreateClient());
+            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
             return await result.SendAppUsageLog(appUsageEntry);
         }
 
 
         public async Task<List<UserReportCategory>> GetUserReportCategories(long cityId, string language = "en-US")
         {
-            var result = RestService.For<IRegionalApi>(CreateClient());
+            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
             return await result.GetUserReportCategories(cityId, language);
         }
 
@@ -101,7 +104,7 @@ namespace Torrito.Mobile.Afvalapp
         {
             try
             {
-                var result = RestService.For<IRegionalApi>(CreateClient());
+                var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
                 return await result.GetUserReports(objectCode, subjectCode, yearFilter, language);
             }
             catch (Exception)
@@ -144,14 +147,14 @@ namespace Torrito.Mobile.Afvalapp
         public static string GetUserReportPhotoURL(string objectCode, string subjectCode, long reportId)
         {
             if (!String.IsNullOrEmpty(objectCode) && !String.IsNullOrEmpty(subjectCode))
-                return "https://app.wastecollector.example/regional/api/v1/userreports/photo" + "/" + objectCode + "/" + subjectCode + "/" + reportId;
+                return Constants.RegionalApiBaseUrl + "/api/v1/userreports/photo" + "/" + objectCode + "/" + subjectCode + "/" + reportId;
             else
                 return null;
         }
 
         public async Task<UserReport> SendUserReport(UserReport userReport)
         {
-            var result = RestService.For<IRegionalApi>(CreateClient());
+            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
             return await result.SendUserReport(userReport);
         }
 
@@ -165,7 +168,7 @@ namespace Torrito.Mobile.Afvalapp
             {
                 _httpClient = new HttpClient
                 {
-                    BaseAddress = new Uri("https://app.wastecollector.example/regional"),
+                    BaseAddress = new Uri(Constants.RegionalApiBaseUrl),
                     Timeout = TimeSpan.FromSeconds(60)
                 };
 
@@ -175,7 +178,7 @@ namespace Torrito.Mobile.Afvalapp
                 // resident. A key "R7" is sent as the Base64 of "R7:R7".
                 var byteArray = Encoding.UTF8.GetBytes(Settings.RegionKey + ":" + Settings.RegionKey);
                 _httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(byteArray));
-                _httpClient.DefaultRequestHeaders.Add("API_KEY", "YOUR_REGIONAL_API_KEY");
+                _httpClient.DefaultRequestHeaders.Add("API_KEY", ApiKeys.RegionalApiKey);
                 
             }
             return _httpClient;

@@ -1,4 +1,3 @@
-using Torrito.Mobile.Afvalapp.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,5 +1,4 @@
 using Torrito.Mobile.Afvalapp.Models;
-using Torrito.Mobile.Afvalapp.PageModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -5,6 +5,11 @@ namespace Torrito.Mobile.Afvalapp
 {
     public partial class SettingsPage : ContentPage
     {
+        public SettingsPage()
+        {
+            InitializeComponent();
+        }
+
         private void HandleZipcode_Tapped(object sender, EventArgs e)
         {
             // Tapping anywhere on the row focuses the entry, not just the field itself.

@@ -481,7 +481,7 @@ namespace Torrito.Mobile.Afvalapp
             return true;
         }
 
-        async Task<Region> GetRemoteRegionInfoAsync()
+        async Task<Models.Region> GetRemoteRegionInfoAsync()
         {
             var api = new RegionalApi();
             return await api.GetRegion();

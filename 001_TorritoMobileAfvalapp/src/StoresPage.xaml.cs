@@ -1,10 +1,7 @@
-using Torrito.Mobile.Afvalapp.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using FormsToolkit;
-using Torrito.Mobile.Afvalapp.Infrastructure.Extensions;
 using Torrito.Mobile.Afvalapp.Helpers;
-using Torrito.Mobile.Afvalapp.Helpers.UI;
 
 namespace Torrito.Mobile.Afvalapp
 {

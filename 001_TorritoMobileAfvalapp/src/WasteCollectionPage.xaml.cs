@@ -5,8 +5,6 @@ namespace Torrito.Mobile.Afvalapp
 	using Xamarin.Forms;
 	using Xamarin.Forms.Xaml;
 
-	using Torrito.Mobile.Afvalapp.Resources;
-	using Torrito.Mobile.Afvalapp.Utilities;
 
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class WasteCollectionPage : ContentPage

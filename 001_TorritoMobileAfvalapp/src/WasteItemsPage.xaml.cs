@@ -1,5 +1,5 @@
-using Torrito.Mobile.Afvalapp.ViewModels;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using Torrito.Mobile.Afvalapp.Models;
 using Torrito.Mobile.Afvalapp.Helpers;
 
