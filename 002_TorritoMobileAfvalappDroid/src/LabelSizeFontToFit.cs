@@ -4,10 +4,11 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Torrito.Mobile.Afvalapp.Droid.Renderers;
-using Torrito.Mobile.Afvalapp.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ResolutionGroupName("Torrito")]
+[assembly: ExportEffect(typeof(Torrito.Mobile.Afvalapp.Droid.LabelSizeFontToFit), "LabelSizeFontToFit")]
 namespace Torrito.Mobile.Afvalapp.Droid
 {
     /// <summary>

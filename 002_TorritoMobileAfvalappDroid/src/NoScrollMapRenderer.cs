@@ -1,4 +1,5 @@
 using Xamarin.Forms.Maps.Android;
+using Torrito.Mobile.Afvalapp;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms;
 using Torrito.Mobile.Afvalapp.Droid;

@@ -6,6 +6,7 @@ using Xamarin.Forms.Maps.Android;
 using Xamarin.Forms.Platform.Android;
 using Torrito.Mobile.Afvalapp.Droid.Helpers;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Torrito.Mobile.Afvalapp.WasteDisposalMap), typeof(Torrito.Mobile.Afvalapp.Droid.WasteDisposalMapRenderer))]
 namespace Torrito.Mobile.Afvalapp.Droid
 {
     /// <summary>

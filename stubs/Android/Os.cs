@@ -83,6 +83,19 @@ namespace Android.Graphics
 
     public enum TypefaceStyle { Normal = 0, Bold = 1 }
 
+    public class Paint : Java.Lang.Object
+    {
+        public Paint(float textSize)
+        {
+            TextSize = textSize;
+        }
+
+        public float TextSize { get; }
+
+        /// <summary>The width of the text at the paint's size: about half the size for each character.</summary>
+        public float MeasureText(string text) => (text ?? "").Length * TextSize * 0.5f;
+    }
+
     public class Typeface : Java.Lang.Object
     {
         public static Typeface Default { get; } = new Typeface();

@@ -95,8 +95,7 @@ namespace Android.Widget
         {
         }
 
-        /// <summary>The width the text takes at its size: about half the size for each character.</summary>
-        public float MeasureTextWidth() => (Text ?? "").Length * TextSize * 0.5f;
+        public Android.Graphics.Paint Paint => new Android.Graphics.Paint(TextSize);
     }
 
     public class LinearLayout : ViewGroup

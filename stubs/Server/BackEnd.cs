@@ -222,9 +222,6 @@ public class BackEnd
     public static IEnumerable<T> Of<T>(IEnumerable<T> items, Region region, string language) where T : IRegional =>
         items.Where(x => x.RegionId == region.Id && string.Equals(x.Language, language ?? "en-US", StringComparison.OrdinalIgnoreCase));
 
-    // The card login a resident logs in with; "MP" (what the app sends for no card) when it has none.
-    public static string CardOf(Civilian resident) => string.IsNullOrEmpty(resident.LoginName) ? "MP" : resident.LoginName;
-
     // Postcodes and additions compare without spaces, in upper case; null is "".
     public static string Norm(string text) => (text ?? string.Empty).Replace(" ", string.Empty).Trim().ToUpperInvariant();
 
@@ -236,17 +233,18 @@ public class BackEnd
     public Resident FindResident(string user, string password) =>
         string.IsNullOrEmpty(user) || password == null ? null
         : Residents.FirstOrDefault(r => r.ObjectCode == user
-            && (password == "MP" || string.Equals(CardOf(r), password, StringComparison.OrdinalIgnoreCase)));
+            && (password == "MP" || string.Equals(r.LoginName, password, StringComparison.OrdinalIgnoreCase)));
 
     public IEnumerable<Resident> AtAddress(string zipcode, int houseNumber) =>
         Residents.Where(r => Norm(r.Zipcode) == Norm(zipcode) && r.HouseNumber == houseNumber);
 
-    // The resident at the address; a non-empty login name must be its card login ("MP" for none).
+    // The resident at the address; a non-empty login name must be its card login, so the bare
+    // "MP" of no card entered is no card the NSI knows.
     public Resident Verify(Civilian asked) =>
         asked == null ? null
         : AtAddress(asked.Zipcode, asked.HouseNumber).FirstOrDefault(r =>
             Norm(r.HouseNumberAddition) == Norm(asked.HouseNumberAddition)
-            && (string.IsNullOrEmpty(asked.LoginName) || string.Equals(CardOf(r), asked.LoginName.Trim(), StringComparison.OrdinalIgnoreCase)));
+            && (string.IsNullOrEmpty(asked.LoginName) || string.Equals(r.LoginName, asked.LoginName.Trim(), StringComparison.OrdinalIgnoreCase)));
 
     public Municipality MunicipalityOf(Civilian resident) => Municipalities.FirstOrDefault(m => m.Id == resident.MunicipalityId);
 

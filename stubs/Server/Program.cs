@@ -23,15 +23,16 @@ public static class ServerApp
     static readonly Regex PostcodeText = new Regex(@"\b(\d{4})\s?([A-Za-z]{2})\b");
     static readonly Regex StreetAndNumber = new Regex(@"^\s*(.*?)\s+(\d+)\s*[A-Za-z]{0,3}\s*$");
 
-    // Builds (does not run) the app. The data file is dataFile, else "--data PATH" or a last
-    // argument ending in .json, else data.json beside the program.
+    // Builds (does not run) the app. The data file is dataFile, else "--data PATH" or a last argument
+    // ending in .json, else data.json beside the program (dotnet run resolves relative paths from the project folder).
     public static WebApplication Build(string[] args, string dataFile = null)
     {
         var builder = WebApplication.CreateBuilder(args);
         builder.Logging.SetMinimumLevel(LogLevel.Warning);
         builder.Logging.AddFilter("Microsoft.Hosting.Lifetime", LogLevel.Information);
         builder.Services.ConfigureHttpJsonOptions(o => o.SerializerOptions.Converters.Add(new JsonStringEnumConverter()));
-        dataFile ??= builder.Configuration["data"]
+        var at = Array.IndexOf(args, "--data");
+        dataFile ??= (at >= 0 && at + 1 < args.Length ? args[at + 1] : null)
             ?? args.LastOrDefault(a => a.EndsWith(".json", StringComparison.OrdinalIgnoreCase) && !a.StartsWith("-"))
             ?? Path.Combine(AppContext.BaseDirectory, "data.json");
         var be = BackEnd.Load(dataFile);

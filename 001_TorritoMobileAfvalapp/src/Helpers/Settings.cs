@@ -170,6 +170,9 @@ namespace Torrito.Mobile.Afvalapp.Helpers
         /// </summary>
         private static readonly bool AllowCalendarDefault = true;
 
+        private const string LastNotificationIdKey = "last_notification_id";
+        private static readonly int LastNotificationIdDefault = 0;
+
         #endregion
 		
         #region Settings Properties
@@ -404,6 +407,17 @@ namespace Torrito.Mobile.Afvalapp.Helpers
         {
             get { return AppSettings.GetValueOrDefault(AllowCalendarKey, AllowCalendarDefault); }
             set { AppSettings.AddOrUpdateValue(AllowCalendarKey, value); }
+        }
+
+        /// <summary>
+        /// Counts up from the last id handed out, which is kept in the settings, so each
+        /// notification gets an id of its own, also after a restart.
+        /// </summary>
+        public static int GetUniqueNotificationId()
+        {
+            var id = AppSettings.GetValueOrDefault(LastNotificationIdKey, LastNotificationIdDefault) + 1;
+            AppSettings.AddOrUpdateValue(LastNotificationIdKey, id);
+            return id;
         }
 
         /// <summary>

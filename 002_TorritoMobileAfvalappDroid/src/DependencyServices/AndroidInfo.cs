@@ -1,5 +1,6 @@
 using Torrito.Mobile.Afvalapp.Interfaces;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Torrito.Mobile.Afvalapp.Droid.DependencyServices.AndroidInfo))]
 namespace Torrito.Mobile.Afvalapp.Droid.DependencyServices
 {
     public class AndroidInfo : IAndroidInfo

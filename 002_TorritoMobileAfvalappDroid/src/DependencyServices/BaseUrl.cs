@@ -1,5 +1,6 @@
 using Torrito.Mobile.Afvalapp.Interfaces;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Torrito.Mobile.Afvalapp.Droid.DependencyServices.BaseUrl))]
 namespace Torrito.Mobile.Afvalapp.Droid.DependencyServices
 {
     public class BaseUrl : IBaseUrl

@@ -1,6 +1,7 @@
 using Android.Content.Res;
 using Torrito.Mobile.Afvalapp.Interfaces;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Torrito.Mobile.Afvalapp.Droid.DependencyServices.FontService))]
 namespace Torrito.Mobile.Afvalapp.Droid.DependencyServices
 {
     public class FontService : IFontService

@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Torrito.Mobile.Afvalapp.Droid.DependencyServices.HibernationSettings))]
 namespace Torrito.Mobile.Afvalapp.Droid.DependencyServices
 {
     public class HibernationSettings : IHibernationSettings

@@ -5,6 +5,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Torrito.Mobile.Afvalapp.Droid.DependencyServices.Launcher))]
 namespace Torrito.Mobile.Afvalapp.Droid.DependencyServices
 {
     public class Launcher : ILauncher

@@ -1,7 +1,5 @@
 using System;
 using Xamarin.Forms;
-using Torrito.Mobile.Afvalapp.Resources;
-using Torrito.Mobile.Afvalapp.Utils;
 
 namespace Torrito.Mobile.Afvalapp.Droid.Helpers
 {

@@ -190,7 +190,7 @@ namespace Torrito.Mobile.Afvalapp.Droid.Notifications
             if (notificationIdWithDuplicateMessage != -1)
                 return notificationIdWithDuplicateMessage;
 
-            return Helpers.Settings.GetUniqueNotificationId();
+            return Settings.GetUniqueNotificationId();
         }
     }
 }

@@ -7,6 +7,7 @@ using Torrito.Mobile.Afvalapp.Interfaces;
 using Torrito.Mobile.Afvalapp.Droid.Renderers;
 using Torrito.Mobile.Afvalapp.Controls;
 
+[assembly: ExportRenderer(typeof(FixedFontLabel), typeof(FixedFontSizeLabelRenderer))]
 namespace Torrito.Mobile.Afvalapp.Droid.Renderers
 {
     /// <summary>

@@ -8,6 +8,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Color = Xamarin.Forms.Color;
 
+[assembly: ExportRenderer(typeof(TableView), typeof(TableViewHeaderRenderer))]
 namespace Torrito.Mobile.Afvalapp.Droid.Renderers
 {
     /// <summary>
