@@ -1,9 +1,25 @@
+using FormsToolkit;
 using Xamarin.Forms;
 
 namespace Torrito.Mobile.Afvalapp
 {
     public partial class DashboardPage : ContentPage
     {
+        public DashboardPage()
+        {
+            InitializeComponent();
+
+            CalendarList.ItemTemplate = LoadDataTemplate();
+
+            // The list sits in a scroll view, so it gets the height of its rows whenever the
+            // page model reloads them.
+            MessagingService.Current.Subscribe<DashboardPageModel>("WasteCalendarReloaded", (service, pageModel) =>
+            {
+                if (pageModel == BindingContext)
+                    CalendarList.HeightRequest = pageModel.CalendarItems.Count * pageModel.RowHeightWasteCalendarList;
+            });
+        }
+
         private DataTemplate LoadDataTemplate()
         {
             var root = this;
@@ -82,7 +98,8 @@ namespace Torrito.Mobile.Afvalapp
             if (Resources != null && Resources.TryGetValue(key, out var value))
                 return value;
             if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-                return value;
+                // The label styles are OnPlatform values; the cast picks the running platform's.
+                return value is OnPlatform<Style> style ? (Style)style : value;
             return null;
         }
     }

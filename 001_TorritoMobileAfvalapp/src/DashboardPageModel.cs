@@ -433,10 +433,13 @@ namespace Torrito.Mobile.Afvalapp
 			}
 		}
 
-		public void GetRecentReports(bool force = false)
+		public async void GetRecentReports(bool force = false)
 		{
 			ShowReports = Helpers.Settings.AllowReports;
-			ReportItems = new ObservableRangeCollection<UserReport>();
+			var reports = ShowReports
+				? await new RegionalApi().GetRecentUserReports(Helpers.Settings.ObjectCode, Helpers.Settings.SubjectCode, Helpers.Settings.ShowReportHistoryFromYear, App.Language, Constants.MaxShownRecentReportsInHome)
+				: new List<UserReport>();
+			ReportItems = new ObservableRangeCollection<UserReport>(reports);
 		}
 
 		public void GetWasteCalendarData(bool force = false)

@@ -149,8 +149,9 @@ namespace Torrito.Mobile.Afvalapp
         private static T GetResource<T>(string key)
         {
             // Throws if the key is missing from the application resources, or if the stored value
-            // is not of type T.
-            return (T)Application.Current.Resources[key];
+            // is not of type T or an OnPlatform of T, whose cast picks the running platform's value.
+            var value = Application.Current.Resources[key];
+            return value is OnPlatform<T> onPlatform ? (T)onPlatform : (T)value;
         }
     }
 }

@@ -364,7 +364,7 @@ namespace Torrito.Mobile.Afvalapp
             // their previous values.
             var addresses = await LocationHelper.GetAddressesForPositionAsync(position);
 
-            if (addresses.Any())
+            if (addresses != null && addresses.Any())
             {
                 var address = addresses.First();
 

@@ -13,7 +13,7 @@ namespace Torrito.Mobile.Afvalapp.Droid
     /// the app. A notification that names a news item ("newsId") opens it, also when it reaches
     /// the activity while it runs.
     /// </summary>
-    [Activity(Label = "Milieu app", MainLauncher = true)]
+    [Activity(Label = "Milieu app", MainLauncher = true, LaunchMode = Android.Content.PM.LaunchMode.SingleTop)]
     public class MainActivity : FormsAppCompatActivity
     {
         protected override void OnCreate(Bundle savedInstanceState)

@@ -57,6 +57,7 @@ namespace Android.App
     {
         public string Label { get; set; }
         public bool MainLauncher { get; set; }
+        public Android.Content.PM.LaunchMode LaunchMode { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]

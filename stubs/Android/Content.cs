@@ -86,6 +86,8 @@ namespace Android.Content.PM
 
     public enum Permission { Granted = 0, Denied = -1 }
 
+    public enum LaunchMode { Multiple = 0, SingleTop = 1 }
+
     public class PackageInfo : Java.Lang.Object
     {
         public string VersionName { get; internal set; }
