@@ -54,10 +54,17 @@ namespace Handset
 
         void Touch() => Interlocked.Exchange(ref _lastActivity, _clock.ElapsedMilliseconds);
 
+        /// <summary>Queues the action; once the phone is off, work posted to it is dropped.</summary>
         public void Enqueue(Action action)
         {
             Touch();
-            _queue.Add(action);
+            try
+            {
+                _queue.Add(action);
+            }
+            catch (InvalidOperationException)
+            {
+            }
         }
 
         public override void Post(SendOrPostCallback d, object state) => Enqueue(() => d(state));

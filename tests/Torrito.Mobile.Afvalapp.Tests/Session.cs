@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Handset;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using Server;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Torrito.Mobile.Afvalapp.Tests
+{
+    /// <summary>The back end on a free loopback port and the phone on a fresh data folder.</summary>
+    public sealed class Session : IDisposable
+    {
+        readonly WebApplication _server;
+        readonly string _data = Path.Combine(Path.GetTempPath(), "torrito-test-" + Guid.NewGuid().ToString("N"));
+        PhoneApp _phone;
+
+        public Session()
+        {
+            _server = ServerApp.Build(new[] { "--urls", "http://127.0.0.1:0" });
+            _server.StartAsync().GetAwaiter().GetResult();
+            Environment.SetEnvironmentVariable("TORRITO_API_URL", _server.Urls.First());
+            BackEnd = _server.Services.GetRequiredService<BackEnd>();
+        }
+
+        public BackEnd BackEnd { get; }
+
+        public string Screen => _phone.Screen;
+
+        /// <summary>Starts the app, as a fresh process each time; the data folder stays.</summary>
+        public string Launch(Dictionary<string, string> settings = null)
+        {
+            _phone?.Dispose();
+            settings = new Dictionary<string, string>(settings ?? new Dictionary<string, string>()) { ["data"] = _data };
+            _phone = PhoneApp.Launch(settings);
+            return _phone.Screen;
+        }
+
+        public string Send(string command) => _phone.Send(command);
+
+        /// <summary>Runs the commands one after the other and gives the last screen.</summary>
+        public string Send(params string[] commands) => commands.Aggregate("", (_, command) => _phone.Send(command));
+
+        /// <summary>Starts the app and completes the first-start settings for the address.</summary>
+        public string SetUp(string postcode = "6411AB", string houseNumber = "12", string card = null)
+        {
+            Launch();
+            Send("type 1 " + postcode, "type 2 " + houseNumber);
+            if (card != null)
+                Send("type 3 " + card);
+            return Send("toggle 1", "tap Opslaan");
+        }
+
+        public void Dispose()
+        {
+            _phone?.Dispose();
+            _server.StopAsync().GetAwaiter().GetResult();
+            Directory.Delete(_data, true);
+        }
+    }
+}
