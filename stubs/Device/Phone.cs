@@ -120,12 +120,17 @@ namespace Handset
             if (HostPhone.FirebaseToken == null)
             {
                 Settle();
-                HostPhone.FirebaseToken = Guid.NewGuid().ToString("N") + Guid.NewGuid().ToString("N");
-                File.WriteAllText(Path.Combine(_data, "phone.json"), JsonConvert.SerializeObject(new State { FirebaseToken = HostPhone.FirebaseToken }));
-                var token = HostPhone.FirebaseToken;
-                Task.Run(() => MessagingService().OnNewToken(token));
+                NewToken();
             }
             return Settle();
+        }
+
+        /// <summary>Firebase gives the app a new token, as on its first start or when it renews it.</summary>
+        void NewToken()
+        {
+            var token = HostPhone.FirebaseToken = Guid.NewGuid().ToString("N") + Guid.NewGuid().ToString("N");
+            File.WriteAllText(Path.Combine(_data, "phone.json"), JsonConvert.SerializeObject(new State { FirebaseToken = token }));
+            Task.Run(() => MessagingService().OnNewToken(token)).Wait();
         }
 
         int Launch(Intent intent)
@@ -221,6 +226,9 @@ namespace Handset
                     return Settle() + Environment.NewLine + Notifications();
                 case "push":
                     Push(rest);
+                    break;
+                case "token":
+                    NewToken();
                     break;
                 case "offline":
                 case "online":

@@ -29,6 +29,9 @@ namespace Torrito.Mobile.Afvalapp.Tests
 
         public BackEnd BackEnd { get; }
 
+        /// <summary>The phone's data folder, where the app keeps its settings.</summary>
+        public string DataFolder => _data;
+
         public string Screen => _phone.Screen;
 
         /// <summary>Starts the app, as a fresh process each time; the data folder stays.</summary>
