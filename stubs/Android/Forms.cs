@@ -83,7 +83,7 @@ namespace Xamarin.Forms.Platform.Android
             return await Http.GetStreamAsync(uri, cancellationToken);
         }
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        public IIsolatedStorageFile GetUserStoreForApplication() => new AppFiles();
 
         public void OpenUriAction(Uri uri)
         {
@@ -117,6 +117,19 @@ namespace Xamarin.Forms.Platform.Android
             {
             }
         }
+    }
+
+    /// <summary>The app's own files folder on the phone.</summary>
+    class AppFiles : IIsolatedStorageFile
+    {
+        static string Full(string path) => Path.Combine(global::Android.Host.Phone.FilesDir, path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTime(Full(path))));
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => Task.FromResult<Stream>(File.Open(Full(path), mode, access));
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(File.Open(Full(path), mode, access, share));
     }
 
     public class ResourcesProvider : ISystemResourcesProvider

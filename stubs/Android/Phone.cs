@@ -17,6 +17,9 @@ namespace Android.Host
         public static string Manufacturer { get; set; } = "Google";
         public static float FontScale { get; set; } = 1f;
         public static int DensityDpi { get; set; } = 420;
+        /// <summary>The folder of the app's own files.</summary>
+        public static string FilesDir { get; set; } = System.IO.Path.GetTempPath();
+
         public static string PackageName { get; set; } = "";
         public static string VersionName { get; set; } = "";
 

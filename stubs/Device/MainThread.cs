@@ -94,14 +94,17 @@ namespace Handset
         }
 
         /// <summary>
-        /// Waits until nothing is queued or running, no HTTP request is on its way, and nothing has
-        /// happened for the settle time; gives up after the limit.
+        /// Waits until nothing is queued or running here or waiting in the thread pool, no HTTP
+        /// request is on its way, and nothing has happened for the settle time; gives up after the
+        /// limit.
         /// </summary>
-        public void WaitIdle(int settleMilliseconds = 150, int limitMilliseconds = 15000)
+        public void WaitIdle(int settleMilliseconds = 200, int limitMilliseconds = 15000)
         {
             var limit = _clock.ElapsedMilliseconds + limitMilliseconds;
             while (_clock.ElapsedMilliseconds < limit)
             {
+                if (ThreadPool.PendingWorkItemCount > 0)
+                    Touch();
                 var quiet = _queue.Count == 0 && Volatile.Read(ref _running) == 0 && Volatile.Read(ref _requestsInFlight) == 0
                     && _clock.ElapsedMilliseconds - Interlocked.Read(ref _lastActivity) >= settleMilliseconds;
                 if (quiet)

@@ -61,6 +61,7 @@ namespace Handset
             HostPhone.ActivityStarted += intent => _opened.Add(intent.Data?.ToString() ?? intent.Action);
             Plugin.DeviceInfo.CrossDeviceInfo.Current.Model = Setting("model", "Pixel 7");
             Plugin.Settings.CrossSettings.FilePath = Path.Combine(_data, "settings.json");
+            HostPhone.FilesDir = Directory.CreateDirectory(Path.Combine(_data, "files")).FullName;
             var gps = Setting("gps", "");
             if (gps.Length > 0)
                 SetPosition(gps.Split(','));
@@ -71,7 +72,7 @@ namespace Handset
             HostPhone.VersionName = (string)manifest.Attribute(android + "versionName");
             HostPhone.FirebaseToken = ReadState().FirebaseToken;
 
-            _main.Crashed += e => _crashes.Add(e.GetType().Name + ": " + e.Message);
+            _main.Crashed += e => _crashes.Add(e.GetBaseException().GetType().Name + ": " + e.GetBaseException().Message);
             _main.Crashed += e => Log("crash " + e);
             Android.Util.Log.Written += Log;
             Microsoft.AppCenter.Crashes.Crashes.ErrorTracked += e => Log("tracked " + e);

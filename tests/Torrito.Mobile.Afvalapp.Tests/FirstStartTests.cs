@@ -50,6 +50,7 @@ namespace Torrito.Mobile.Afvalapp.Tests
             session.Send("tap " + AppResources.MenuHome, "tap Settings", "type 1 6211EF", "type 2 30");
             var dashboard = session.Send("tap " + AppResources.Save);
 
+            System.IO.File.WriteAllText("/tmp/fail.txt", dashboard);
             Assert.Contains("KESSELSKADE 30", dashboard);
             Assert.Contains("6211EF MAASTRICHT", dashboard);
             var menu = session.Send("menu");

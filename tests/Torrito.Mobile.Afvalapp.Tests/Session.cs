@@ -43,10 +43,15 @@ namespace Torrito.Mobile.Afvalapp.Tests
             return _phone.Screen;
         }
 
-        public string Send(string command) => _phone.Send(command);
+        public string Send(string command)
+        {
+            var screen = _phone.Send(command);
+            System.IO.File.AppendAllText("/tmp/transcript.txt", "> " + command + "\n" + screen + "\n");
+            return screen;
+        }
 
         /// <summary>Runs the commands one after the other and gives the last screen.</summary>
-        public string Send(params string[] commands) => commands.Aggregate("", (_, command) => _phone.Send(command));
+        public string Send(params string[] commands) => commands.Aggregate("", (_, command) => Send(command));
 
         /// <summary>Starts the app and completes the first-start settings for the address.</summary>
         public string SetUp(string postcode = "6411AB", string houseNumber = "12", string card = null)
