@@ -29,6 +29,8 @@ namespace Torrito.Mobile.Afvalapp.Tests
 
         public BackEnd BackEnd { get; }
 
+        public string ApiUrl => _server.Urls.First();
+
         /// <summary>The phone's data folder, where the app keeps its settings.</summary>
         public string DataFolder => _data;
 
@@ -54,10 +56,12 @@ namespace Torrito.Mobile.Afvalapp.Tests
         public string Send(params string[] commands) => commands.Aggregate("", (_, command) => Send(command));
 
         /// <summary>Starts the app and completes the first-start settings for the address.</summary>
-        public string SetUp(string postcode = "6411AB", string houseNumber = "12", string card = null)
+        public string SetUp(string postcode = "6411AB", string houseNumber = "12", string card = null, string addition = null)
         {
             Launch();
             Send("type 1 " + postcode, "type 2 " + houseNumber);
+            if (addition != null)
+                Send("tap " + Resx.AppResources.Addition, "tap " + addition);
             if (card != null)
                 Send("type 3 " + card);
             return Send("toggle 1", "tap Opslaan");
