@@ -293,6 +293,8 @@ namespace Handset
                     Add("  " + ++row + ". " + Flatten(cell), _ => list.NotifyRowTapped(index, cell));
                 }
             }
+            if (!list.HasUnevenRows && list.RowHeight > 0)
+                Add("(rows " + list.RowHeight + " high)");
             if (list.Footer is View footer)
                 Walk(footer, null);
         }

@@ -111,7 +111,9 @@ namespace Torrito.Mobile.Afvalapp.Droid.Notifications
             bigTextStyle.BigText(message);
 
             //FLAG_IMMUTABLE is required on Android 12+ devices and has been available for Android 6+ devices
-            var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.Immutable | PendingIntentFlags.UpdateCurrent);
+            // The request code differs per text and news item, so a later notification does not
+            // overwrite the extras of this one's pending intent.
+            var pendingIntent = PendingIntent.GetActivity(this, (message + parameter).GetHashCode(), intent, PendingIntentFlags.Immutable | PendingIntentFlags.UpdateCurrent);
 
             Notification.Builder notificationBuilder = null;
 
