@@ -42,13 +42,15 @@ namespace Torrito.Mobile.Afvalapp.Tests
             _phone?.Dispose();
             settings = new Dictionary<string, string>(settings ?? new Dictionary<string, string>()) { ["data"] = _data };
             _phone = PhoneApp.Launch(settings);
+            Assert.DoesNotContain("! crash", _phone.Screen);
             return _phone.Screen;
         }
 
+        /// <summary>Sends one command; an app crash on the main thread fails the test.</summary>
         public string Send(string command)
         {
             var screen = _phone.Send(command);
-            System.IO.File.AppendAllText("/tmp/transcript.txt", "> " + command + "\n" + screen + "\n");
+            Assert.DoesNotContain("! crash", screen);
             return screen;
         }
 
@@ -66,6 +68,9 @@ namespace Torrito.Mobile.Afvalapp.Tests
                 Send("type 3 " + card);
             return Send("toggle 1", "tap Opslaan");
         }
+
+        /// <summary>The back end goes down.</summary>
+        public void StopServer() => _server.StopAsync().GetAwaiter().GetResult();
 
         public void Dispose()
         {
