@@ -24,10 +24,6 @@ namespace Android.App
         {
         }
 
-        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults)
-        {
-        }
-
         public void StartActivityForResult(Intent intent, int requestCode)
         {
             StartActivity(intent);
@@ -192,11 +188,6 @@ namespace Android.App
         readonly Dictionary<string, NotificationChannel> _channels = new Dictionary<string, NotificationChannel>();
         readonly List<Android.Service.Notification.StatusBarNotification> _active = new List<Android.Service.Notification.StatusBarNotification>();
 
-        public IReadOnlyCollection<NotificationChannel> Channels
-        {
-            get { lock (_channels) return _channels.Values.ToList(); }
-        }
-
         public void CreateNotificationChannel(NotificationChannel channel)
         {
             lock (_channels)
@@ -231,13 +222,6 @@ namespace Android.App
         {
             lock (_active)
                 _active.RemoveAll(n => n.Id == id);
-        }
-
-        /// <summary>Forgets channels and notifications when the app is reinstalled.</summary>
-        public void Reset()
-        {
-            lock (_channels) _channels.Clear();
-            lock (_active) _active.Clear();
         }
     }
 }

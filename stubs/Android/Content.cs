@@ -84,8 +84,6 @@ namespace Android.Content.PM
     [Flags]
     public enum PackageInfoFlags { MatchDefaultOnly = 0x00010000 }
 
-    public enum Permission { Granted = 0, Denied = -1 }
-
     public enum LaunchMode { Multiple = 0, SingleTop = 1 }
 
     public class PackageInfo : Java.Lang.Object

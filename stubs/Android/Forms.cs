@@ -251,8 +251,6 @@ namespace Xamarin.Forms.Platform.Android
 
         protected Context Context;
 
-        public abstract int Count { get; }
-
         public abstract global::Android.Views.View GetView(int position, global::Android.Views.View convertView, global::Android.Views.ViewGroup parent);
 
         protected abstract Cell GetCellForPosition(int position);
@@ -279,8 +277,6 @@ namespace Xamarin.Forms.Platform.Android
             return rows;
         }
 
-        public override int Count => Rows().Count;
-
         public override global::Android.Views.View GetView(int position, global::Android.Views.View convertView, global::Android.Views.ViewGroup parent)
         {
             var row = new global::Android.Widget.LinearLayout(Context);
@@ -303,9 +299,6 @@ namespace Xamarin.Forms.Platform.Android
         {
         }
 
-        /// <summary>The adapter that makes the table's rows.</summary>
-        public TableViewModelRenderer Adapter { get; private set; }
-
         protected override void OnElementChanged(ElementChangedEventArgs<TableView> e)
         {
             base.OnElementChanged(e);
@@ -313,7 +306,7 @@ namespace Xamarin.Forms.Platform.Android
                 return;
             if (Control == null)
                 SetNativeControl(new global::Android.Widget.ListView(Context));
-            Adapter = GetModelRenderer(Control, e.NewElement);
+            GetModelRenderer(Control, e.NewElement);
         }
 
         protected virtual TableViewModelRenderer GetModelRenderer(global::Android.Widget.ListView listView, TableView view)

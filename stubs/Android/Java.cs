@@ -3,7 +3,7 @@ using System;
 
 namespace Java.Lang
 {
-    public class Object : IDisposable
+    public class Object
     {
         readonly object _value;
 
@@ -19,10 +19,6 @@ namespace Java.Lang
         public static explicit operator int(Object value) => Convert.ToInt32(value._value);
 
         public override string ToString() => _value?.ToString() ?? base.ToString();
-
-        public void Dispose()
-        {
-        }
     }
 
     public interface IRunnable

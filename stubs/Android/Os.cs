@@ -42,8 +42,6 @@ namespace Android.OS
         public object Get(string key) => _values.TryGetValue(key, out var value) ? value : null;
 
         public void PutString(string key, string value) => _values[key] = value;
-
-        public void Remove(string key) => _values.Remove(key);
     }
 }
 

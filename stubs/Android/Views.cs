@@ -22,10 +22,6 @@ namespace Android.Views
 
         public TextAlignment TextAlignment { get; set; }
 
-        public int Width { get; private set; }
-
-        public int Height { get; private set; }
-
         public void SetBackgroundColor(Android.Graphics.Color color)
         {
         }
@@ -33,16 +29,6 @@ namespace Android.Views
         public void AddOnLayoutChangeListener(IOnLayoutChangeListener listener) => _layoutListeners.Add(listener);
 
         public void RemoveOnLayoutChangeListener(IOnLayoutChangeListener listener) => _layoutListeners.Remove(listener);
-
-        /// <summary>Gives the view its size, telling the layout listeners.</summary>
-        public void Layout(int left, int top, int right, int bottom)
-        {
-            int oldWidth = Width, oldHeight = Height;
-            Width = right - left;
-            Height = bottom - top;
-            foreach (var listener in _layoutListeners.ToArray())
-                listener.OnLayoutChange(this, left, top, right, bottom, 0, 0, oldWidth, oldHeight);
-        }
 
         public interface IOnLayoutChangeListener
         {

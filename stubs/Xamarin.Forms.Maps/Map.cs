@@ -41,8 +41,6 @@ namespace Xamarin.Forms.Maps
 
     public sealed class MapSpan
     {
-        const double MetersPerDegree = 111320;
-
         MapSpan(Position center, double radiusMeters)
         {
             Center = center;
@@ -53,8 +51,6 @@ namespace Xamarin.Forms.Maps
 
         /// <summary>Distance from the centre to the edge of the span.</summary>
         public double RadiusMeters { get; }
-
-        public double LatitudeDegrees => 2 * RadiusMeters / MetersPerDegree;
 
         public static MapSpan FromCenterAndRadius(Position center, Distance radius) => new MapSpan(center, radius.Meters);
     }
