@@ -1,13 +1,12 @@
 using System.Linq;
 using Torrito.Mobile.Afvalapp.Resx;
 using Xunit;
+using static Torrito.Mobile.Afvalapp.Tests.Session;
 
 namespace Torrito.Mobile.Afvalapp.Tests
 {
     public class AppInfoTests
     {
-        static string Title(string title) => "== " + title + " ==";
-
         /// <summary>The line after a check's label: its image when the check passed.</summary>
         static string Result(string screen, string check)
         {

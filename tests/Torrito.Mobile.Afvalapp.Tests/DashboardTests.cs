@@ -3,13 +3,12 @@ using System.Linq;
 using Server;
 using Xunit;
 using AppResources = Torrito.Mobile.Afvalapp.Resx.AppResources;
+using static Torrito.Mobile.Afvalapp.Tests.Session;
 
 namespace Torrito.Mobile.Afvalapp.Tests
 {
     public class DashboardTests
     {
-        static string Title(string title) => "== " + title + " ==";
-
         [Fact]
         public void EachMenuEntryOfTheRegionOpensItsPage()
         {

@@ -12,7 +12,7 @@ namespace Torrito.Mobile.Afvalapp.Tests
         public void SavingAKnownAddressWithAnAdditionAndCardOpensTheDashboardAndTheMenuOfItsRegion()
         {
             using var session = new Session();
-            Assert.Contains("== " + AppResources.TitleSettingsPage + " ==", session.Launch());
+            Assert.Contains(Session.Title(AppResources.TitleSettingsPage), session.Launch());
 
             session.Send("type 1 6301GH", "type 2 7", "tap " + AppResources.Addition, "tap B", "type 3 34567", "toggle 1");
             var dashboard = session.Send("tap " + AppResources.Save);
@@ -37,7 +37,7 @@ namespace Torrito.Mobile.Afvalapp.Tests
             Assert.Contains(AppResources.InvalidZipcode, alert);
             Assert.Contains(AppResources.InvalidHouseNr, alert);
             Assert.DoesNotContain(AppResources.ProclaimerNotAccepted, alert);
-            Assert.Contains("== " + AppResources.TitleSettingsPage + " ==", session.Send("tap OK"));
+            Assert.Contains(Session.Title(AppResources.TitleSettingsPage), session.Send("tap OK"));
         }
 
         [Fact]
@@ -115,7 +115,7 @@ namespace Torrito.Mobile.Afvalapp.Tests
             File.WriteAllText(settingsFile, settings.ToString());
             lock (session.BackEnd.Gate)
                 session.BackEnd.Residents.RemoveAll(r => r.ObjectCode == "OBJ1001");
-            Assert.Contains("== " + AppResources.TitleSettingsPage + " ==", session.Launch());
+            Assert.Contains(Session.Title(AppResources.TitleSettingsPage), session.Launch());
         }
     }
 }

@@ -3,13 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using Torrito.Mobile.Afvalapp.Resx;
 using Xunit;
+using static Torrito.Mobile.Afvalapp.Tests.Session;
 
 namespace Torrito.Mobile.Afvalapp.Tests
 {
     public class PhoneTests
     {
-        static string Title(string title) => "== " + title + " ==";
-
         [Fact]
         public void GoingOfflineAlertsOnceShowsTheOfflineViewsAndComingBackOnlineRestoresThem()
         {

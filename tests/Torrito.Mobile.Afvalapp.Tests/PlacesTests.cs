@@ -1,13 +1,12 @@
 using System.Collections.Generic;
 using Torrito.Mobile.Afvalapp.Resx;
 using Xunit;
+using static Torrito.Mobile.Afvalapp.Tests.Session;
 
 namespace Torrito.Mobile.Afvalapp.Tests
 {
     public class PlacesTests
     {
-        static string Title(string title) => "== " + title + " ==";
-
         [Fact]
         public void TheDropOffMapShowsTheContainersWithAnIconForTheirTypesAndHasALegend()
         {

@@ -4,13 +4,12 @@ using System.Linq;
 using Server;
 using Xunit;
 using AppResources = Torrito.Mobile.Afvalapp.Resx.AppResources;
+using static Torrito.Mobile.Afvalapp.Tests.Session;
 
 namespace Torrito.Mobile.Afvalapp.Tests
 {
     public class ReportTests
     {
-        static string Title(string title) => "== " + title + " ==";
-
         static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4z8AAAAMBAQDJ/pLvAAAAAElFTkSuQmCC");
 
         [Fact]

@@ -1,13 +1,12 @@
 using System.Linq;
 using Torrito.Mobile.Afvalapp.Resx;
 using Xunit;
+using static Torrito.Mobile.Afvalapp.Tests.Session;
 
 namespace Torrito.Mobile.Afvalapp.Tests
 {
     public class ResidentTests
     {
-        static string Title(string title) => "== " + title + " ==";
-
         [Fact]
         public void AReminderForTheChosenTypesDayAndHourIsStoredOnTheServer()
         {

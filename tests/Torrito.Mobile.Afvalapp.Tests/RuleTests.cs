@@ -6,14 +6,13 @@ using Torrito.Mobile.Afvalapp.Droid.Helpers;
 using Torrito.Mobile.Afvalapp.Helpers;
 using Torrito.Mobile.Afvalapp.Resx;
 using Xunit;
+using static Torrito.Mobile.Afvalapp.Tests.Session;
 
 namespace Torrito.Mobile.Afvalapp.Tests
 {
     /// <summary>Rules, branches and error paths the jobs rest on.</summary>
     public class RuleTests
     {
-        static string Title(string title) => "== " + title + " ==";
-
         [Fact]
         public void ACardThatIsNoNumberOrNotTheAddressesAndNoDisclaimerAreEachReported()
         {

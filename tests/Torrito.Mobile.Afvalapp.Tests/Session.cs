@@ -29,6 +29,9 @@ namespace Torrito.Mobile.Afvalapp.Tests
 
         public BackEnd BackEnd { get; }
 
+        /// <summary>How the phone shows a page's title.</summary>
+        public static string Title(string title) => "== " + title + " ==";
+
         public string ApiUrl => _server.Urls.First();
 
         /// <summary>The phone's data folder, where the app keeps its settings.</summary>
