@@ -139,26 +139,10 @@ namespace Xamarin.Forms.Platform.Android
 
     public class FormsAppCompatActivity : global::Android.App.Activity
     {
-        Application _application;
-
-        /// <summary>The app the activity shows, once loaded.</summary>
-        public Application LoadedApplication => _application;
-
-        protected override void OnCreate(Bundle savedInstanceState)
-        {
-            base.OnCreate(savedInstanceState);
-        }
-
-        protected override void OnNewIntent(Intent intent)
-        {
-            base.OnNewIntent(intent);
-        }
-
         /// <summary>Shows the app and starts it, as the activity's first start does.</summary>
         protected void LoadApplication(Application application)
         {
-            _application = application ?? throw new ArgumentNullException(nameof(application));
-            Application.SetCurrentApplication(application);
+            Application.SetCurrentApplication(application ?? throw new ArgumentNullException(nameof(application)));
             application.SendStart();
         }
     }
@@ -184,12 +168,7 @@ namespace Xamarin.Forms.Platform.Android
         public TElement OldElement { get; }
     }
 
-    public interface IVisualElementRenderer : IRegisterable
-    {
-        void SetElement(VisualElement element);
-    }
-
-    public class VisualElementRenderer<TElement> : global::Android.Views.ViewGroup, IVisualElementRenderer where TElement : VisualElement
+    public class VisualElementRenderer<TElement> : global::Android.Views.ViewGroup where TElement : VisualElement
     {
         public VisualElementRenderer(Context context) : base(context)
         {

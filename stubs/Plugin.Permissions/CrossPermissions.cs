@@ -1,4 +1,4 @@
-// Stand-in for Plugin.Permissions: the phone's runtime permissions; a request is answered as the phone's user has chosen (allow, unless the phone is set to deny).
+// Stand-in for Plugin.Permissions: the phone's runtime permissions; the phone's user allows what the app asks for.
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -13,42 +13,25 @@ namespace Plugin.Permissions
 
     public class Permissions
     {
-        readonly Dictionary<Permission, PermissionStatus> _statuses = new Dictionary<Permission, PermissionStatus>();
-
-        /// <summary>Whether the phone's user allows a permission when asked.</summary>
-        public bool UserAllows { get; set; } = true;
-
-        /// <summary>Set when the app opened its settings screen.</summary>
-        public bool AppSettingsOpened { get; private set; }
+        readonly HashSet<Permission> _granted = new HashSet<Permission>();
 
         public Task<PermissionStatus> CheckPermissionStatusAsync(Permission permission)
         {
-            lock (_statuses)
-                return Task.FromResult(_statuses.TryGetValue(permission, out var status) ? status : PermissionStatus.Unknown);
+            lock (_granted)
+                return Task.FromResult(_granted.Contains(permission) ? PermissionStatus.Granted : PermissionStatus.Unknown);
         }
 
         public Task<Dictionary<Permission, PermissionStatus>> RequestPermissionsAsync(params Permission[] permissions)
         {
-            lock (_statuses)
-            {
-                foreach (var permission in permissions)
-                    _statuses[permission] = UserAllows ? PermissionStatus.Granted : PermissionStatus.Denied;
-                return Task.FromResult(permissions.ToDictionary(p => p, p => _statuses[p]));
-            }
+            lock (_granted)
+                _granted.UnionWith(permissions);
+            return Task.FromResult(permissions.ToDictionary(p => p, p => PermissionStatus.Granted));
         }
 
-        /// <summary>True once a request was denied, as Android asks for a rationale then.</summary>
-        public Task<bool> ShouldShowRequestPermissionRationaleAsync(Permission permission)
-        {
-            lock (_statuses)
-                return Task.FromResult(_statuses.TryGetValue(permission, out var status) && status == PermissionStatus.Denied);
-        }
+        /// <summary>Android asks for a rationale only after a denial, and the phone's user allows.</summary>
+        public Task<bool> ShouldShowRequestPermissionRationaleAsync(Permission permission) => Task.FromResult(false);
 
-        public bool OpenAppSettings()
-        {
-            AppSettingsOpened = true;
-            return true;
-        }
+        public bool OpenAppSettings() => true;
     }
 }
 
