@@ -138,11 +138,12 @@ public static class ServerApp
                 : Results.Bytes(Convert.FromBase64String(report.Photo), string.IsNullOrEmpty(report.PhotoMimeType) ? "image/jpeg" : report.PhotoMimeType);
         }));
 
-        // Notifications: push registrations and reminder alarms per installation.
+        // Notifications: push registrations and reminder alarms per installation. The app registers
+        // before a resident is saved (an Installation names none), so a registration is taken from anyone.
         var notifications = app.MapGroup("/notifications/api/v1");
         notifications.MapGet("/registrations", (HttpContext ctx, string installId) =>
             AsResident(ctx, r => (object)be.Registrations.FirstOrDefault(x => x.InstallationId == installId) ?? Results.NotFound()));
-        notifications.MapPost("/registrations", (HttpContext ctx, Installation installation) => AsResident(ctx, r =>
+        notifications.MapPost("/registrations", (Installation installation) => Locked(() =>
         {
             if (string.IsNullOrEmpty(installation?.InstallationId)) return Results.BadRequest("installationId missing");
             be.Registrations.RemoveAll(x => x.InstallationId == installation.InstallationId);

@@ -35,7 +35,6 @@ namespace Torrito.Mobile.Afvalapp.Tests
         {
             using var session = new Session();
             session.SetUp(card: "12345");
-            session.Launch();
             session.Send("menu", "tap " + AppResources.MenuAboutThisApp);
             for (var tap = 1; tap < 6; tap++)
                 Assert.StartsWith(Title(AppResources.TitleAboutAppPage), session.Send("tap " + AppResources.VersionNr));

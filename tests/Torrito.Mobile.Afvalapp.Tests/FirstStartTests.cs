@@ -83,7 +83,6 @@ namespace Torrito.Mobile.Afvalapp.Tests
         {
             using var session = new Session();
             session.SetUp(card: "12345");
-            session.Launch();
             var installId = session.BackEnd.UsageLogs.First().InstallationId;
             var registration = Assert.Single(session.BackEnd.Registrations);
             Assert.Equal(installId, registration.InstallationId);

@@ -12,7 +12,6 @@ namespace Torrito.Mobile.Afvalapp.Tests
         {
             using var session = new Session();
             session.SetUp(card: "12345");
-            session.Launch();
             session.Send("menu", "tap " + AppResources.MenuNotifications, "toggle 1");
             var noType = session.Send("tap " + AppResources.Save);
             Assert.Contains(AppResources.NoValidWasteTypesSelected, noType);
