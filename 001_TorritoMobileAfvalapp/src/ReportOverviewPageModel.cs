@@ -390,6 +390,10 @@ namespace Torrito.Mobile.Afvalapp
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         SortedReports = SortReports(reports);
+                        // The no-reports hint follows the list just loaded, also when it lands
+                        // after CheckValidityAsync.
+                        NumberOfReports = SortedReports.Count;
+                        HasWasteCardNrAndNoReportsMessage = HasWasteCardNr && NumberOfReports == 0;
 
                         if (isFromPullToFresh)
                         {
@@ -601,9 +605,8 @@ namespace Torrito.Mobile.Afvalapp
 
                     CreateUserReportEnabled = true;
 
-                    // In ViewIsAppearing, NumberOfReports is assigned only after this call
-                    // returns, so this reads the count from the previous appearance (0 on the
-                    // first one).
+                    // NumberOfReports is set where the reports load; when they load after this
+                    // check, the hint is set again there.
                     HasWasteCardNrAndNoReportsMessage = (NumberOfReports == 0);
                 }
             }

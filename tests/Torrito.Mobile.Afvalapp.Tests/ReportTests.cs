@@ -65,6 +65,24 @@ namespace Torrito.Mobile.Afvalapp.Tests
         }
 
         [Fact]
+        public void TheNoReportsHintShowsUntilTheFirstReportIsSent()
+        {
+            using var session = new Session();
+            var photo = Path.Combine(session.DataFolder, "photo.png");
+            session.SetUp(card: "12345");
+            File.WriteAllBytes(photo, Png);
+            Assert.Contains(AppResources.NoReportsInReportOverviewText, session.Send("menu", "tap " + AppResources.Reports));
+
+            session.Send("tap " + AppResources.NewReportOverview, "tap Zwerfafval", "tap " + AppResources.Next, "tap " + AppResources.Yes);
+            session.Send("tap " + AppResources.Location, "marker 2", "tap " + AppResources.Save);
+            session.Send("photo " + photo, "tap " + AppResources.Photo, "tap " + AppResources.TakePhotoActionSheetLabel);
+            var reports = session.Send("type 1 Zakken naast de container", "tap " + AppResources.SendButton);
+
+            Assert.Contains("Zwerfafval | " + AppResources.UserReportStatusReported, reports);
+            Assert.DoesNotContain(AppResources.NoReportsInReportOverviewText, reports);
+        }
+
+        [Fact]
         public void ReportingIsOfferedOnlyWhereTheMunicipalityHasReportCategories()
         {
             using var session = new Session();
