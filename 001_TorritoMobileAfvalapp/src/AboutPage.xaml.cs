@@ -33,7 +33,11 @@ namespace Torrito.Mobile.Afvalapp
                 // Mail links are handed to the external mail client.
                 if (e.Url.StartsWith("mailto"))
                 {
-                    DependencyService.Get<ILauncher>().OpenAsync(new Uri(e.Url));
+                    try
+                    {
+                        DependencyService.Get<ILauncher>().OpenAsync(new Uri(e.Url));
+                    }
+                    catch { }
                     e.Cancel = true;
                 }
             };

@@ -31,10 +31,14 @@ namespace Torrito.Mobile.Afvalapp
                     e.Cancel = true;
                 }
 
-                // Unlike the http branch, a malformed mailto URL throws out of the handler.
+                // Like the http branch, a malformed mailto URL is swallowed.
                 if (e.Url.StartsWith("mailto"))
                 {
-                    DependencyService.Get<Interfaces.ILauncher>().OpenAsync(new Uri(e.Url));
+                    try
+                    {
+                        DependencyService.Get<Interfaces.ILauncher>().OpenAsync(new Uri(e.Url));
+                    }
+                    catch { }
                     e.Cancel = true;
                 }
             };

@@ -33,8 +33,12 @@ namespace Torrito.Mobile.Afvalapp
                 // Open mailto: in email app
                 if (e.Url.StartsWith("mailto"))
                 {
-                    // Unlike the http branch, a malformed address throws here uncaught.
-                    DependencyService.Get<ILauncher>().OpenAsync(new Uri(e.Url));
+                    // Like the http branch, a malformed address is swallowed.
+                    try
+                    {
+                        DependencyService.Get<ILauncher>().OpenAsync(new Uri(e.Url));
+                    }
+                    catch { }
                     e.Cancel = true;
                 }
             };

@@ -32,15 +32,19 @@ namespace Torrito.Mobile.Afvalapp
                 }
                 if (e.Url.StartsWith("mailto"))
                 {
-                    System.Uri u = new System.Uri(e.Url);
-                    DependencyService.Get<ILauncher>(DependencyFetchTarget.GlobalInstance).OpenAsync(u);
+                    try
+                    {
+                        System.Uri u = new System.Uri(e.Url);
+                        DependencyService.Get<ILauncher>(DependencyFetchTarget.GlobalInstance).OpenAsync(u);
+                    }
+                    catch { }
                     e.Cancel = true;
                 }
 
             };
             // Unsubscribing first keeps a new page instance from stacking a second handler on the
             // shared static token, which would run each message twice.
-            MessagingCenter.Unsubscribe<ParkDetailPageModel>(_subToken, "ParkDetailTabChanged");
+            MessagingCenter.Unsubscribe<ParkDetailPageModel, ParkTextType>(_subToken, "ParkDetailTabChanged");
             MessagingCenter.Unsubscribe<ParkDetailPageModel>(_subToken, "ParkLocationUpdated");
             MessagingCenter.Subscribe<ParkDetailPageModel, ParkTextType>(_subToken, "ParkDetailTabChanged", (sender, arg) =>
             {

@@ -27,10 +27,14 @@ namespace Torrito.Mobile.Afvalapp
                     e.Cancel = true;
                 }
 
-                // Unlike http links, an invalid mailto Uri throws here uncaught.
+                // Like http links, an invalid mailto Uri is swallowed.
                 if (e.Url.StartsWith("mailto"))
                 {
-                    DependencyService.Get<ILauncher>().OpenAsync(new Uri(e.Url));
+                    try
+                    {
+                        DependencyService.Get<ILauncher>().OpenAsync(new Uri(e.Url));
+                    }
+                    catch { }
                     e.Cancel = true;
                 }
             };

@@ -31,7 +31,11 @@ namespace Torrito.Mobile.Afvalapp
 	            }
 	            if (e.Url.StartsWith("mailto"))
 	            {
-	                DependencyService.Get<ILauncher>().OpenAsync(new System.Uri(e.Url));
+	                try
+	                {
+	                    DependencyService.Get<ILauncher>().OpenAsync(new System.Uri(e.Url));
+	                }
+	                catch { }
 	                e.Cancel = true;
 	            }
 	        };

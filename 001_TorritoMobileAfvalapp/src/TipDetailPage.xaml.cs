@@ -38,7 +38,11 @@ namespace Torrito.Mobile.Afvalapp
                 // Checked separately because "mailto" does not start with "http".
                 if (e.Url.StartsWith("mailto"))
                 {
-                    DependencyService.Get<Interfaces.ILauncher>().OpenAsync(new Uri(e.Url));
+                    try
+                    {
+                        DependencyService.Get<Interfaces.ILauncher>().OpenAsync(new Uri(e.Url));
+                    }
+                    catch { }
                     e.Cancel = true;
 
                 }

@@ -69,6 +69,8 @@ namespace Torrito.Mobile.Afvalapp.Tests
         public void NewsIsListedNewestFirstAndALinkInAnArticleOpensInTheBrowser()
         {
             using var session = new Session();
+            lock (session.BackEnd.Gate)
+                session.BackEnd.News.First(n => n.Title == "Nieuwe pmd-zakken").ContentHtml += "<a href=\"mailto:pmd@parkstad .example\">mail ons</a>";
             session.SetUp();
 
             var news = session.Send("menu", "tap " + AppResources.MenuNews);
@@ -77,6 +79,9 @@ namespace Torrito.Mobile.Afvalapp.Tests
             var article = session.Send("tap Milieupark langer open");
             Assert.Contains("Het milieupark is voortaan ook op zaterdagmiddag open.", article);
             Assert.Contains("» opened https://parkstad.example/milieupark", session.Send("tap de website"));
+
+            session.Send("back", "tap Nieuwe pmd-zakken");
+            Assert.Contains("De nieuwe pmd-zakken liggen bij de supermarkt.", session.Send("tap mail ons"));
         }
 
         [Fact]
