@@ -16,7 +16,7 @@ namespace Torrito.Mobile.Afvalapp
                false,
                BindingMode.OneWay,
                propertyChanged: (bindable, oldValue, newValue) => {
-                   ((ListEditorCell)bindable).CellContent.IsVisible = (bool)newValue;
+                   ((ListEditorCell)bindable).CellContent.IsVisible = !(bool)newValue;
                });
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace Torrito.Mobile.Afvalapp
                 if (IsHidden != value)
                 {
                     SetValue(IsHiddenProperty, value);
-                    CellContent.IsVisible = value;
+                    CellContent.IsVisible = !value;
                     OnPropertyChanged(nameof(IsHidden));
                 }
             }

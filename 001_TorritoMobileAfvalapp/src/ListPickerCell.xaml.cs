@@ -11,7 +11,7 @@ namespace Torrito.Mobile.Afvalapp {
 		public static readonly BindableProperty IsHiddenProperty = BindableProperty.Create ("IsHidden", typeof(bool), typeof(ListPickerCell), false, BindingMode.TwoWay,
 			propertyChanged: (bindable, oldValue, newValue) => {
 				var cell = ((ListPickerCell)bindable).CellContent;
-				cell.IsVisible = (bool)newValue;
+				cell.IsVisible = !(bool)newValue;
 			});
 
 		public bool IsHidden {
@@ -20,7 +20,7 @@ namespace Torrito.Mobile.Afvalapp {
 				if (IsHidden == value)
 					return;
 				SetValue (IsHiddenProperty, value);
-				CellContent.IsVisible = value;
+				CellContent.IsVisible = !value;
 				OnPropertyChanged ("IsHidden");
 			}
 		}

@@ -43,12 +43,8 @@ namespace Torrito.Mobile.Afvalapp
 			}
 		}
 
-		/// <summary>
-		/// The declaring type passed here is Span, not PreferencesView, although the property is
-		/// set and read through this view's GetValue and SetValue.
-		/// </summary>
 		public static readonly BindableProperty CommandProperty =
-			BindableProperty.Create (nameof (Command), typeof(ICommand), typeof(Span), default (ICommand), BindingMode.OneWay);
+			BindableProperty.Create (nameof (Command), typeof(ICommand), typeof(PreferencesView), default (ICommand), BindingMode.OneWay);
 
 		public ICommand Command {
 			get => (ICommand)GetValue (CommandProperty);

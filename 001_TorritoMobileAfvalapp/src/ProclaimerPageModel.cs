@@ -35,10 +35,12 @@ namespace Torrito.Mobile.Afvalapp
 			});
         }
 
-        private void Close(object obj)
+        private async void Close(object obj)
         {
+            if (closing) return;
+
             closing = true;
-            CoreMethods.PopPageModel(null, true, true);
+            await CoreMethods.PopPageModel(null, true, true);
             closing = false;
         }
     }
