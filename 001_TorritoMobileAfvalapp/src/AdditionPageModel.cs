@@ -124,9 +124,11 @@ namespace Torrito.Mobile.Afvalapp
          catch (ApiException ex)
          {
 	      // A 404 means no additions for the address. Other API errors leave HasData as it was,
-	      // with no alert.
+	      // with the couldn't-load alert.
 	      if (ex.StatusCode == HttpStatusCode.NotFound)
 	        HasData = false;
+	      else
+	        Helpers.MessagingUtils.SendCouldntLoadAlert();
 	      return;
 	     }
 	    catch (Exception)
