@@ -91,7 +91,7 @@ namespace Torrito.Mobile.Afvalapp
                               HasData = Items.Count > 0;
                               MessagingCenter.Send<WasteCalendarPageModel>(this, "WasteCalenderItemFound");
                           });
-                      });
+                      }, ex => Device.BeginInvokeOnMainThread(() => { IsLoading = false; HasData = Items.Count > 0; }));
         }
 
         private async Task<List<WasteCalendar>> GetRemoteWasteCalendarsAsync()
@@ -108,9 +108,8 @@ namespace Torrito.Mobile.Afvalapp
             }
             catch (Exception)
             {
-                // Errors and an offline state both give an empty calendar. That empty result can
-                // overwrite the cached calendar.
-                return new List<WasteCalendar>();
+                // Errors are passed on, so the cached calendar is kept and stays shown.
+                throw;
             }
             finally
             {

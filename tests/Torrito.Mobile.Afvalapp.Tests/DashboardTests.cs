@@ -98,5 +98,17 @@ namespace Torrito.Mobile.Afvalapp.Tests
             Assert.Contains(AppResources.WasteTypePlastic, rows[7]);
             Assert.Contains(AppResources.Today, calendar);
         }
+
+        [Fact]
+        public void TheWasteCalendarKeepsTheCachedPickupsWhenTheServerFailsAsItOpens()
+        {
+            using var session = new Session();
+            session.SetUp();
+            session.StopServer();
+
+            var calendar = session.Send("menu", "tap " + AppResources.MenuWasteCalendar);
+
+            Assert.Equal(8, calendar.Split('\n').Count(l => l.StartsWith("  ")));
+        }
     }
 }
