@@ -132,7 +132,7 @@ namespace Torrito.Mobile.Afvalapp
                     IsLoading = false;
                     HasData = Items.Count > 0;
                 });
-            });
+            }, ex => Device.BeginInvokeOnMainThread(() => { IsLoading = false; HasData = Items.Count > 0; }));
         }
 
         async Task<List<WasteCollection>> GetRemoteWasteCollectionsAsync()
@@ -148,9 +148,8 @@ namespace Torrito.Mobile.Afvalapp
             }
             catch (Exception)
             {
-                // Errors and offline both yield an empty list, which then replaces the cached
-                // copy.
-                return new List<WasteCollection>();
+                // Errors are passed on, so the cached copy is kept and stays shown.
+                throw;
             }
             finally
             {

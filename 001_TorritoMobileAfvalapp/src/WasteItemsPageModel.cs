@@ -144,15 +144,15 @@ namespace Torrito.Mobile.Afvalapp
                         IsLoading = false;
                         HasData = Items.Count > 0;
                     });
-                });
+                }, ex => Device.BeginInvokeOnMainThread(() => { IsLoading = false; HasData = Items.Count > 0; }));
         }
 
         private async Task<List<WasteItem>> GetRemoteWasteItemsAsync()
         {
             try
             {
-                // An empty list is returned instead of throwing, so offline or failed calls still
-                // finish loading.
+                // Offline an empty list is returned; a failed call is passed on, so the cached
+                // list is kept.
                 if (!CrossConnectivity.Current.IsConnected)
                     return new List<WasteItem>();
 
@@ -167,7 +167,7 @@ namespace Torrito.Mobile.Afvalapp
             }
             catch (Exception)
             {
-                return new List<WasteItem>();
+                throw;
             }
             finally
             {

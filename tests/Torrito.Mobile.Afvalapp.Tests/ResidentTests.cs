@@ -76,6 +76,19 @@ namespace Torrito.Mobile.Afvalapp.Tests
         }
 
         [Fact]
+        public void TheCollectionHistoryStaysWhenTheServerFailsAsItOpensAgain()
+        {
+            using var session = new Session();
+            session.SetUp(card: "12345");
+            session.Send("menu", "tap " + AppResources.MenuWasteCollections, "tap " + AppResources.WasteCollections, "back");
+            session.StopServer();
+
+            var bins = session.Send("tap " + AppResources.WasteCollections);
+
+            Assert.Equal(3, bins.Split('\n').Count(l => l.StartsWith("  ")));
+        }
+
+        [Fact]
         public void BinWeightsAreLeftOutWhereTheMunicipalityDoesNotShowThem()
         {
             using var session = new Session();
@@ -102,6 +115,21 @@ namespace Torrito.Mobile.Afvalapp.Tests
             Assert.Contains("Inzamelbox in de supermarkt", item);
             Assert.Contains("Klein chemisch afval", item);
             Assert.Contains("Plak de polen af.", item);
+        }
+
+        [Fact]
+        public void TheWasteGuideKeepsItsItemsWhenTheReloadAfterSavingSettingsFails()
+        {
+            using var session = new Session();
+            session.SetUp();
+            Assert.Contains("Batterijen", session.Send("menu", "tap " + AppResources.MenuWasteItems));
+            session.Send("menu", "tap " + AppResources.MenuHome, "tap Settings", "tap " + AppResources.Save);
+            session.StopServer();
+
+            var items = session.Send("menu", "tap " + AppResources.MenuWasteItems);
+
+            Assert.Contains("Batterijen", items);
+            Assert.Contains("Pizzadoos", items);
         }
 
         [Fact]
