@@ -318,7 +318,7 @@ namespace Torrito.Mobile.Afvalapp
 
                         HasData = Items.Count > 0;
                     });
-                });
+                }, ex => Device.BeginInvokeOnMainThread(() => { MessagingCenter.Send(this, "WasteDisposalsUpdated"); IsLoading = false; HasData = Items.Count > 0; }));
         }
 
         async Task<List<WasteDisposal>> GetRemoteWasteDisposalsAsync()
@@ -327,8 +327,8 @@ namespace Torrito.Mobile.Afvalapp
             {
                 if (!CrossConnectivity.Current.IsConnected)
                 {
-                    // Offline or failing calls return an empty list instead of throwing, so the
-                    // observable never ends with an error.
+                    // Offline an empty list is returned; a failing call is passed on, so the
+                    // cached list is kept.
                     return new List<WasteDisposal>();
                 }
 
@@ -340,7 +340,7 @@ namespace Torrito.Mobile.Afvalapp
             }
             catch (Exception)
             {
-                return new List<WasteDisposal>();
+                throw;
             }
             finally
             {

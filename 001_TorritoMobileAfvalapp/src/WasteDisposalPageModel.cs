@@ -170,7 +170,7 @@ namespace Torrito.Mobile.Afvalapp
                     IsLoading = false;
                     HasData = Items.Count > 0;
                 });
-            });
+            }, ex => Device.BeginInvokeOnMainThread(() => { IsLoading = false; HasData = Items.Count > 0; }));
         }
 
         async Task<List<WasteDisposal>> GetRemoteWasteDisposalsAsync()
@@ -186,9 +186,8 @@ namespace Torrito.Mobile.Afvalapp
             }
             catch (Exception)
             {
-                // Errors and offline return an empty list, which is then cached in place of the
-                // last good one.
-                return new List<WasteDisposal>();
+                // Errors are passed on, so the last good list stays cached and shown.
+                throw;
             }
             finally
             {

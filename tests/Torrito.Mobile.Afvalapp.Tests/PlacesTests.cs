@@ -29,6 +29,22 @@ namespace Torrito.Mobile.Afvalapp.Tests
         }
 
         [Fact]
+        public void TheDropOffMapKeepsTheContainersTheReportMapCachedWhenTheServerFailsAsItOpens()
+        {
+            using var session = new Session();
+            session.SetUp(card: "12345");
+            session.Send("menu", "tap " + AppResources.Reports, "tap " + AppResources.NewReportOverview, "tap Zwerfafval", "tap " + AppResources.Next);
+            Assert.Contains("Containers Schinkelplein", session.Send("tap " + AppResources.Yes, "tap " + AppResources.Location));
+            session.Send("back", "tap " + AppResources.CancelLabel, "tap " + AppResources.Yes);
+            session.StopServer();
+
+            var map = session.Send("menu", "tap " + AppResources.ResourceManager.GetString("MenuWasteDisposals_35d4ef625b3b49cfb76839ad73a39506"));
+
+            Assert.Contains("Containers Pancratiusplein", map);
+            Assert.Contains("Containers Schinkelplein", map);
+        }
+
+        [Fact]
         public void AParkShowsItsInfoRulesTariffsAndMapInTabs()
         {
             using var session = new Session();

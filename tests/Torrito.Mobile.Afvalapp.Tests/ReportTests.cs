@@ -65,6 +65,21 @@ namespace Torrito.Mobile.Afvalapp.Tests
         }
 
         [Fact]
+        public void TheLocationMapKeepsTheContainersWhenTheServerFailsAsItOpensAgain()
+        {
+            using var session = new Session();
+            session.SetUp(card: "12345");
+            session.Send("menu", "tap " + AppResources.Reports, "tap " + AppResources.NewReportOverview, "tap Zwerfafval", "tap " + AppResources.Next);
+            session.Send("tap " + AppResources.Yes, "tap " + AppResources.Location, "back");
+            session.StopServer();
+
+            var location = session.Send("tap " + AppResources.Location);
+
+            Assert.StartsWith(Title(AppResources.SelectLocation), location);
+            Assert.Contains("Containers Schinkelplein", location);
+        }
+
+        [Fact]
         public void TheNoReportsHintShowsUntilTheFirstReportIsSent()
         {
             using var session = new Session();
