@@ -527,8 +527,8 @@ namespace Torrito.Mobile.Afvalapp
             // cancellation.
             _dontCancelLocation = true;
 
-            // A custom map tap takes priority over a tapped pin; with neither, nothing is sent and
-            // the page stays open.
+            // A custom map tap takes priority over a tapped pin; with neither, nothing is sent, the
+            // page stays open and a later exit counts as a cancellation again.
             if (CustomTappedLocation.Latitude > 0 && CustomTappedLocation.Longitude > 0)
             {
                 SendNewLocation(CustomTappedLocation);
@@ -537,6 +537,10 @@ namespace Torrito.Mobile.Afvalapp
             {
                 // Only a pin carries a waste disposal code; a custom tap sends an empty code.
                 SendNewLocation(_tappedPin.Position, _tappedPin.Code);
+            }
+            else
+            {
+                _dontCancelLocation = false;
             }
         }
 
