@@ -472,8 +472,8 @@ namespace Torrito.Mobile.Afvalapp
                     if (Regex.IsMatch(streetHouseNumberSplit[streetHouseNumberSplit.Length - 1], @"^\d"))
                     {
                         SelectedHouseNumber = streetHouseNumberSplit[streetHouseNumberSplit.Length - 1];
-                        // The emptied last slot still gets appended, so the street keeps a
-                        // trailing space when a house number was split off.
+                        // The emptied last slot still gets appended; its trailing space is
+                        // trimmed below.
                         streetHouseNumberSplit[streetHouseNumberSplit.Length - 1] = string.Empty;
                     }
                     else
@@ -488,7 +488,7 @@ namespace Torrito.Mobile.Afvalapp
                         stringBuilder.Append($" {streetHouseNumberSplit[i]}");
                     }
 
-                    SelectedStreet = stringBuilder.ToString();
+                    SelectedStreet = stringBuilder.ToString().TrimEnd();
                 }
             }
 

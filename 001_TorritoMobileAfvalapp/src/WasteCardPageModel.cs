@@ -61,9 +61,16 @@ namespace Torrito.Mobile.Afvalapp
 
         private async Task OpenSettings()
         {
+            if (openingPage) return;
             openingPage = true;
-            await CoreMethods.PushPageModel<SettingsPageModel>(null, false, true);
-            openingPage = false;
+            try
+            {
+                await CoreMethods.PushPageModel<SettingsPageModel>(null, false, true);
+            }
+            finally
+            {
+                openingPage = false;
+            }
         }
 
         public async Task CheckValidityAsync()

@@ -95,6 +95,7 @@ namespace Torrito.Mobile.Afvalapp
 
         private async Task OpenLegend()
         {
+            if (openingPage) return;
             openingPage = true;
             await CoreMethods.PushPageModel<WasteDisposalLegendPageModel>(true);
             openingPage = false;
