@@ -66,13 +66,20 @@ namespace Torrito.Mobile.Afvalapp
         
         private async Task OpenMap()
         {
-            // The flag is set before the push and cleared after it, so the command's can-execute
-            // reports false while the page is being pushed, and a second tap returns here.
+            // The flag is set before the push and cleared after it, even when the push throws, so the
+            // command's can-execute reports false while the page is being pushed, and a second tap
+            // returns here.
             if (openingPage) return;
 
             openingPage = true;
-            await CoreMethods.PushPageModel<StoreLocationPageModel>(store, false, true);
-            openingPage = false;
+            try
+            {
+                await CoreMethods.PushPageModel<StoreLocationPageModel>(store, false, true);
+            }
+            finally
+            {
+                openingPage = false;
+            }
         }
     }
 }
