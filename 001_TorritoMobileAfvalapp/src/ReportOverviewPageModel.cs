@@ -60,6 +60,16 @@ namespace Torrito.Mobile.Afvalapp
             {
                 RaisePropertyChanged(nameof(CreateUserReportEnabled));
             });
+
+            // The refresh command's CanExecute reads IsLoading, so the page re-reads the command
+            // whenever IsLoading changes.
+            PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(IsLoading))
+                {
+                    RaisePropertyChanged(nameof(RefreshCommand));
+                }
+            };
         }
 
         #region Properties
@@ -372,9 +382,10 @@ namespace Torrito.Mobile.Afvalapp
             // list and again with the fetched one, which it also writes to the cache. The method
             // returns before either call, so callers cannot rely on SortedReports being updated
             // yet.
+            // Offline, nothing is fetched while reports are cached, so the cached list stays.
             BlobCache.LocalMachine.GetAndFetchLatest("userreport",
                     GetRemoteUserReportsAsync,
-                    null,
+                    offset => CrossConnectivity.Current.IsConnected,
                     null)
                 .Subscribe(async reports =>
                 {
@@ -420,9 +431,8 @@ namespace Torrito.Mobile.Afvalapp
             {
                 if (!CrossConnectivity.Current.IsConnected)
                 {
-                    // While offline, the reports currently shown are returned. That way the fetch
-                    // neither empties the list nor the cache, because GetAndFetchLatest stores
-                    // whatever comes back.
+                    // While offline (only fetched when nothing is cached), the reports currently
+                    // shown are returned, because GetAndFetchLatest stores whatever comes back.
                     return SortedReports?.ToList();
                 }
 

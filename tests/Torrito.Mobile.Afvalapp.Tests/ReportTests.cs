@@ -80,6 +80,25 @@ namespace Torrito.Mobile.Afvalapp.Tests
         }
 
         [Fact]
+        public void MyReportsOpenedOfflineStillShowTheReportsLoadedBefore()
+        {
+            using var session = new Session();
+            lock (session.BackEnd.Gate)
+                session.BackEnd.Reports.Add(new UserReport
+                {
+                    Id = 5, DateCreated = DateTime.Now.AddDays(-3), ReportState = Server.UserReportStatus.Reported, ReporterObjectCode = "OBJ1001",
+                    ReporterSubjectCode = "SUB2001", CityId = 101, UserReportCategoryId = 1, ReportRemarks = "Glas op de stoep"
+                });
+            session.SetUp(card: "12345");
+            Assert.Contains("Glas op de stoep", session.Send("menu", "tap " + AppResources.Reports));
+
+            var offline = session.Send("menu", "tap " + AppResources.MenuHome, "offline", "tap OK", "tap " + AppResources.CheckMyReports);
+
+            Assert.StartsWith(Title(AppResources.Reports), offline);
+            Assert.Contains("Glas op de stoep", offline);
+        }
+
+        [Fact]
         public void TheNoReportsHintShowsUntilTheFirstReportIsSent()
         {
             using var session = new Session();

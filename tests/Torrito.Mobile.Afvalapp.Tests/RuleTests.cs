@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using Torrito.Mobile.Afvalapp.Converters;
 using Torrito.Mobile.Afvalapp.Droid;
 using Torrito.Mobile.Afvalapp.Droid.Helpers;
@@ -104,6 +106,27 @@ namespace Torrito.Mobile.Afvalapp.Tests
             Assert.Equal(Resource.Drawable.glas_papier, ResourceHelper.DeterminePinIcon(new WasteDisposalPin { Types = "papier, glas,papier" }));
             Assert.Equal(Resource.Drawable.home, ResourceHelper.DeterminePinIcon(new WasteDisposalPin { Types = "home" }));
             Assert.Equal(Resource.Drawable.pointlogo, ResourceHelper.DeterminePinIcon(new WasteDisposalPin { Types = "glas, zand" }));
+        }
+
+        [Fact]
+        public void AReportHasRemarksOnlyWhenOneIsFilledIn()
+        {
+            Assert.True(new Models.UserReport { ReportRemarks = "Glas op de stoep" }.HasRemarks);
+            Assert.False(new Models.UserReport { ReportRemarks = "" }.HasRemarks);
+        }
+
+        [Fact]
+        public void TheReportsPageReReadsItsRefreshCommandWhenLoadingEnds()
+        {
+            var model = new ReportOverviewPageModel();
+            var changed = new List<string>();
+            model.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+            Assert.False(model.RefreshCommand.CanExecute(null));
+
+            model.IsLoading = false;
+
+            Assert.Contains(nameof(model.RefreshCommand), changed);
+            Assert.True(model.RefreshCommand.CanExecute(null));
         }
 
         [Fact]

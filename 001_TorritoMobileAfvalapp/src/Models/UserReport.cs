@@ -120,6 +120,6 @@ namespace Torrito.Mobile.Afvalapp.Models
 		}
 
 		[JsonIgnore]
-		public bool HasRemarks => string.IsNullOrEmpty(this.ReportRemarks);
+		public bool HasRemarks => !string.IsNullOrEmpty(this.ReportRemarks);
 	}
 }
