@@ -97,6 +97,12 @@ namespace Torrito.Mobile.Afvalapp
 
         private async Task PressedYes()
         {
+            // Guards against a second tap while the report form is still being pushed.
+            if (openingPage)
+            {
+                return;
+            }
+
             openingPage = true;
 
             if (category != null)

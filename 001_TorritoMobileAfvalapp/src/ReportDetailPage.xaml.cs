@@ -18,7 +18,9 @@ namespace Torrito.Mobile.Afvalapp
         {
             InitializeComponent();
 
-            // Perhaps I should do this via mvvm, but fine.
+            // Perhaps I should do this via mvvm, but fine. Unsubscribing first on the shared static
+            // token releases the previous page instead of stacking its handler.
+            MessagingCenter.Unsubscribe<ReportDetailPageModel>(subToken, "ReportDetailLocationSet");
             MessagingCenter.Subscribe<ReportDetailPageModel>(subToken, "ReportDetailLocationSet", (sender) =>
             {
 

@@ -385,8 +385,19 @@ namespace Torrito.Mobile.Afvalapp
 
             if (DidSelectPhoto)
             {
-                // The photo goes inline as base64 and is always labelled JPEG.
-                report.Photo = await ConvertSelectedPhotoIntoBase64();
+                // The photo goes inline as base64 and is always labelled JPEG. A photo file that
+                // can no longer be read fails the send, and the form stays open.
+                try
+                {
+                    report.Photo = await ConvertSelectedPhotoIntoBase64();
+                }
+                catch (Exception)
+                {
+                    await UserDialogs.Instance.AlertAsync(AppResources.SendReportError, AppResources.ErrorOccurredTitle, "Ok");
+                    UserDialogs.Instance.HideLoading();
+                    _sendingReport = false;
+                    return;
+                }
                 report.PhotoMimeType = "image/jpeg";
                 report.HasPhoto = true;
             }
@@ -451,14 +462,14 @@ namespace Torrito.Mobile.Afvalapp
 
         private string ValidateForm()
         {
-            // An empty result means the form is valid; a null category therefore always passes.
+            // An empty result means the form is valid; without a category only that is asked for.
             // Messages are joined by "\n". For example, a missing location and missing remarks
             // give "SelectLocationAlert\nFillInRemarkAlert".
             string errorMessages = string.Empty;
 
             if (_selectedCategory == null)
             {
-                return string.Empty;
+                return AppResources.SelectCategory;
             }
 
             var errorCount = 0;

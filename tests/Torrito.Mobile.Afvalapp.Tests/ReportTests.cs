@@ -80,6 +80,28 @@ namespace Torrito.Mobile.Afvalapp.Tests
         }
 
         [Fact]
+        public void APhotoThatCanNoLongerBeReadFailsTheSendAndTheFormCanBeSentAgain()
+        {
+            using var session = new Session();
+            var photo = Path.Combine(session.DataFolder, "photo.png");
+            session.SetUp(card: "12345");
+            File.WriteAllBytes(photo, Png);
+            session.Send("menu", "tap " + AppResources.Reports, "tap " + AppResources.NewReportOverview, "tap Zwerfafval", "tap " + AppResources.Next, "tap " + AppResources.Yes);
+            session.Send("tap " + AppResources.Location, "marker 2", "tap " + AppResources.Save);
+            session.Send("photo " + photo, "tap " + AppResources.Photo, "tap " + AppResources.TakePhotoActionSheetLabel);
+            File.Delete(photo);
+
+            var failed = session.Send("type 1 Zakken naast de container", "tap " + AppResources.SendButton);
+            Assert.Contains(AppResources.SendReportError, failed);
+            Assert.Empty(session.BackEnd.Reports);
+
+            File.WriteAllBytes(photo, Png);
+            Assert.StartsWith(Title("Zwerfafval"), session.Send("tap Ok"));
+            Assert.StartsWith(Title(AppResources.Reports), session.Send("tap " + AppResources.SendButton));
+            Assert.Single(session.BackEnd.Reports);
+        }
+
+        [Fact]
         public void MyReportsOpenedOfflineStillShowTheReportsLoadedBefore()
         {
             using var session = new Session();
