@@ -205,14 +205,15 @@ namespace Torrito.Mobile.Afvalapp
                 // Show error state if nothing was found
                 HasData = Items.Count > 0;
             }
-            catch (ApiException ex)
+            catch (ApiException ex) when (ex.StatusCode == HttpStatusCode.NotFound)
             {
                 // NotFound counts as no data available
-                HasData &= ex.StatusCode != HttpStatusCode.NotFound;
+                HasData = false;
             }
             catch
             {
-                // Any other failure shows an alert and leaves HasData unchanged.
+                // Any other failure, other API errors too, shows an alert and leaves HasData
+                // unchanged.
                 MessagingUtils.SendErrorAlert(AppResources.CouldntLoadWasteCalendar);
             }
             finally

@@ -102,6 +102,25 @@ namespace Torrito.Mobile.Afvalapp.Tests
         }
 
         [Fact]
+        public void APinPickedAfterTheContainersReloadedCarriesTheirCurrentCode()
+        {
+            using var session = new Session();
+            var photo = Path.Combine(session.DataFolder, "photo.png");
+            session.SetUp(card: "12345");
+            File.WriteAllBytes(photo, Png);
+            session.Send("menu", "tap " + AppResources.Reports, "tap " + AppResources.NewReportOverview, "tap Zwerfafval", "tap " + AppResources.Next, "tap " + AppResources.Yes);
+            session.Send("tap " + AppResources.Location, "back");
+            lock (session.BackEnd.Gate)
+                session.BackEnd.WasteDisposals.Single(d => d.Code == "HLN-002").Code = "HLN-020";
+
+            session.Send("tap " + AppResources.Location, "marker 2", "tap " + AppResources.Save);
+            session.Send("photo " + photo, "tap " + AppResources.Photo, "tap " + AppResources.TakePhotoActionSheetLabel);
+            session.Send("type 1 Zakken naast de container", "tap " + AppResources.SendButton);
+
+            Assert.Equal("HLN-020", session.BackEnd.Reports.Single().WasteDisposalCode);
+        }
+
+        [Fact]
         public void MyReportsOpenedOfflineStillShowTheReportsLoadedBefore()
         {
             using var session = new Session();

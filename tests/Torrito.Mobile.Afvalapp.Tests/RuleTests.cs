@@ -109,6 +109,18 @@ namespace Torrito.Mobile.Afvalapp.Tests
         }
 
         [Fact]
+        public void AWasteTypeListTheServerFailsToGiveIsReported()
+        {
+            using var session = new Session();
+            session.SetUp(card: "12345");
+            session.Send("menu", "tap " + AppResources.MenuNotifications);
+            lock (session.BackEnd.Gate)
+                session.BackEnd.Residents.Single(r => r.ObjectCode == "OBJ1001").Calendar.Add(null);
+
+            Assert.Contains(AppResources.CouldntLoadWasteCalendar, session.Send("tap " + AppResources.AlarmWasteType));
+        }
+
+        [Fact]
         public void AReportHasRemarksOnlyWhenOneIsFilledIn()
         {
             Assert.True(new Models.UserReport { ReportRemarks = "Glas op de stoep" }.HasRemarks);

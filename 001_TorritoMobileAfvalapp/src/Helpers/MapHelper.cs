@@ -101,9 +101,10 @@ namespace Torrito.Mobile.Afvalapp.Helpers
             if (items == null || !items.Any())
                 return;
 
-            // Only Pins is cleared here; WasteDisposalPins keeps its earlier entries.
+            // Both lists are cleared, so they keep holding the same pins.
             if (map.Pins != null)
                 map.Pins.Clear();
+            map.WasteDisposalPins.Clear();
 
             foreach (var item in items)
             {
@@ -125,10 +126,11 @@ namespace Torrito.Mobile.Afvalapp.Helpers
 
         public static void AddWasteDisposalPins(ReportLocationMap map, IEnumerable<WasteDisposal> items)
         {
-            // Clears before the empty check, so an empty result leaves the map without pins,
-            // unlike the WasteDisposalMap overload.
+            // Clears both lists before the empty check, so an empty result leaves the map without
+            // pins, unlike the WasteDisposalMap overload.
             if (map.Pins != null)
                 map.Pins.Clear();
+            map.WasteDisposalPins.Clear();
 
             if (items == null || !items.Any())
                 return;

@@ -105,15 +105,14 @@ namespace Torrito.Mobile.Afvalapp.Helpers
                     bool didRecieveCallback = false; //flag to see when we can return
                     var fetchedOrCachedCategories = new List<UserReportCategory>();
                     // The subscription may fire twice, first with the cached list and then with
-                    // the fresh one. The loop below returns after the first call, so the returned
-                    // list is usually the cached one. AllowReports and ReportData are updated on
+                    // the fresh one. The loop below waits until the cache has completed, so the
+                    // returned list is the last one. AllowReports and ReportData are updated on
                     // each call.
                     blobCache.GetAndFetchLatest("userreportcategory",
                             async () => { return await GetRemoteUserReportCategoriesAsync(); }).Subscribe(_categories =>
                             {
                                 // This may be null when the remote fetch returned null.
                                 fetchedOrCachedCategories = _categories;
-                                didRecieveCallback = true; //proceed to use the (possibly) obtained values
                                 if (fetchedOrCachedCategories != null && fetchedOrCachedCategories.Any()) //if we dont have any categories (obviously) we wont be needing them
                                 {
                                     Settings.AllowReports = true;
@@ -128,7 +127,7 @@ namespace Torrito.Mobile.Afvalapp.Helpers
                                     Settings.AllowReports = false;
                                     App.ReportData = new ReportData();
                                 }
-                            });
+                            }, () => didRecieveCallback = true); //proceed to use the (possibly) obtained values
                     while (!didRecieveCallback)
                     {
                         //wait until we're allowed to exit
