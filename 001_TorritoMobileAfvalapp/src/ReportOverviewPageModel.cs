@@ -269,8 +269,8 @@ namespace Torrito.Mobile.Afvalapp
                 }
             }
 
-            // Only null triggers a remote fetch. A non-null empty list is pushed as it is.
-            if (availableCategories == null)
+            // Without categories they are fetched, and the failure alert shows when none come.
+            if (availableCategories == null || availableCategories.Count == 0)
             {
                 availableCategories = await ReportCategoryHelper.GetReportCategoriesAsync();
 
@@ -319,6 +319,11 @@ namespace Torrito.Mobile.Afvalapp
 
         private async Task OpenSettings()
         {
+            if (openingPage)
+            {
+                return;
+            }
+
             openingPage = true;
             await CoreMethods.PushPageModel<SettingsPageModel>();
             openingPage = false;

@@ -104,8 +104,9 @@ namespace Torrito.Mobile.Afvalapp
 
         private void SubscribeToMessagingCenter()
         {
-            // Registered once in the constructor. When the location page is cancelled, the current
-            // location is dropped rather than kept.
+            // Unsubscribing first keeps only this form's handler, so earlier forms are released. When
+            // the location page is cancelled, the current location is dropped rather than kept.
+            MessagingService.Current.Unsubscribe("LocationCancelled");
             MessagingService.Current.Subscribe("LocationCancelled", (x) =>
             {
                 _selectedLocation = null;
