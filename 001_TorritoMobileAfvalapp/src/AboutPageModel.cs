@@ -86,7 +86,13 @@ namespace Torrito.Mobile.Afvalapp
                                                          IsLoading = false;
                                                          HasData = text != null;
                                                        });
-                                                     });
+                                                     },
+                                                     // A failed fetch leaves the shown and cached text as it was.
+                                                     ex => Device.BeginInvokeOnMainThread(() =>
+                                                     {
+                                                       IsLoading = false;
+                                                       HasData = Content != null;
+                                                     }));
     }
 
     private async Task<ApplicationText> GetRemoteAboutAsync()
@@ -101,13 +107,13 @@ namespace Torrito.Mobile.Afvalapp
         ShowNetworkActivityIndicator();
         var api = new RegionalApi();
         var content = await api.GetTextsByType(ApplicationTextType.About, App.Language);
-        // Returns null on an empty result, on no connection or on any error, which leaves HasData
-        // false.
+        // Returns null on an empty result or on no connection, which leaves HasData false; an
+        // error is rethrown, so the cache keeps its text.
         return content.Count > 0 ? content.FirstOrDefault() : null;
       }
       catch (Exception)
       {
-        return null;
+        throw;
       }
       finally
       {

@@ -71,8 +71,8 @@ namespace Torrito.Mobile.Afvalapp
             .Subscribe(contact =>
             {
                 HtmlWebViewSource html = null;
-                // A null result, whether from being offline, an error or an empty list, clears the
-                // content and sets HasData to false.
+                // A null result, whether from being offline or an empty list, clears the content
+                // and sets HasData to false.
                 if (contact != null)
                     html = CreateHtmlSource(contact.ContentHtml);
 
@@ -84,15 +84,20 @@ namespace Torrito.Mobile.Afvalapp
                     IsLoading = false;
                     HasData = contact != null;
                 });
-            });
+            },
+            // A failed fetch leaves the shown and cached text as it was.
+            ex => Device.BeginInvokeOnMainThread(() =>
+            {
+                IsLoading = false;
+                HasData = Content != null;
+            }));
         }
 
         private async Task<ApplicationText> GetRemoteContactAsync()
         {
             try
             {
-                // Returns null instead of throwing, so the observable never errors and the
-                // subscriber only has to handle null.
+                // Returns null when offline; an error is rethrown, so the cache keeps its text.
                 if (!CrossConnectivity.Current.IsConnected)
                     return null;
 
@@ -107,7 +112,7 @@ namespace Torrito.Mobile.Afvalapp
             }
             catch (Exception)
             {
-                return null;
+                throw;
             }
             finally
             {

@@ -103,7 +103,13 @@ namespace Torrito.Mobile.Afvalapp
                     IsLoading = false;
                     HasData = Items.Count > 0;
                 });
-            });
+            },
+            // A failed fetch leaves the shown and cached news as they were.
+            ex => Device.BeginInvokeOnMainThread(() =>
+            {
+                IsLoading = false;
+                HasData = Items.Count > 0;
+            }));
         }
 
         private async Task<List<News>> GetRemoteNewsAsync()
@@ -126,8 +132,8 @@ namespace Torrito.Mobile.Afvalapp
             }
             catch
             {
-                // Any API error also yields an empty list, replacing cached items.
-                return new List<News>();
+                // Rethrown, so an API error keeps the cached items.
+                throw;
             }
             finally
             {

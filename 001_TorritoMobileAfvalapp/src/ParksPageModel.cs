@@ -96,7 +96,13 @@ namespace Torrito.Mobile.Afvalapp
                     IsLoading = false;
                     HasData = Items.Count > 0;
                 });
-            });
+            },
+            // A failed fetch leaves the shown and cached parks as they were.
+            ex => Device.BeginInvokeOnMainThread(() =>
+            {
+                IsLoading = false;
+                HasData = Items.Count > 0;
+            }));
         }
 
         private async Task<List<Park>> GetRemoteParksAsync()
@@ -119,8 +125,8 @@ namespace Torrito.Mobile.Afvalapp
             }
             catch
             {
-                // Errors give an empty list, which replaces the shown and cached parks.
-                return new List<Park>();
+                // Rethrown, so an error keeps the shown and cached parks.
+                throw;
             }
             finally
             {

@@ -137,7 +137,13 @@ namespace Torrito.Mobile.Afvalapp
                     IsLoading = false;
                     HasData = text != null;
                 });
-            });
+            },
+            // A failed fetch leaves the shown and cached text as it was.
+            ex => Device.BeginInvokeOnMainThread(() =>
+            {
+                IsLoading = false;
+                HasData = Content != null;
+            }));
         }
 
         private async Task<ApplicationText> GetRemoteApplicationTextAsync()
@@ -165,8 +171,8 @@ namespace Torrito.Mobile.Afvalapp
             }
             catch (Exception)
             {
-                // Every failure returns null, which the subscriber shows as the no-data state.
-                return null;
+                // Rethrown, so a failure keeps the cached text.
+                throw;
             }
             finally
             {

@@ -166,7 +166,9 @@ namespace Torrito.Mobile.Afvalapp
                                   HasData = false;
                               });
                           }
-                      });
+                      },
+                      // A failed fetch leaves the shown and cached stores as they were.
+                      ex => Device.BeginInvokeOnMainThread(() => IsLoading = false));
             }
             catch (Exception)
             {
@@ -191,9 +193,8 @@ namespace Torrito.Mobile.Afvalapp
             }
             catch(Exception)
             {
-                // An empty result, including one caused by any error, is returned as a normal
-                // value and may be stored in the cache as the latest store list.
-                return new List<Store>();
+                // Rethrown, so an error keeps the cached store list.
+                throw;
             }
             finally
             {

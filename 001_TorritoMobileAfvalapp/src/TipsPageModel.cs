@@ -91,7 +91,13 @@ namespace Torrito.Mobile.Afvalapp
                               IsLoading = false;
                               HasData = Items.Count > 0;
                           });
-                      });
+                      },
+                      // A failed fetch leaves the shown and cached tips as they were.
+                      ex => Device.BeginInvokeOnMainThread(() =>
+                      {
+                          IsLoading = false;
+                          HasData = Items.Count > 0;
+                      }));
         }
 
         private async Task<List<Tip>> GetRemoteTipsAsync()
@@ -111,9 +117,8 @@ namespace Torrito.Mobile.Afvalapp
             }
             catch (Exception)
             {
-                // Any failure gives an empty list, which can be cached and then replace the tips
-                // shown.
-                return new List<Tip>();
+                // Rethrown, so a failure keeps the cached and shown tips.
+                throw;
             }
             finally
             {
