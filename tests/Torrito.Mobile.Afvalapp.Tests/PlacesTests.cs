@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Torrito.Mobile.Afvalapp.Resx;
 using Xunit;
@@ -93,6 +94,38 @@ namespace Torrito.Mobile.Afvalapp.Tests
 
             var about = session.Send("menu", "tap " + AppResources.MenuAbout);
             Assert.Contains("Regio Parkstad haalt het afval op in Heerlen en Kerkrade.", about);
+        }
+
+        [Fact]
+        public void ListsKeepTheirCachedItemsWhenAForcedReloadFailsWhileOnline()
+        {
+            using var session = new Session();
+            session.SetUp();
+            var lists = new[] { (AppResources.MenuNews, "Milieupark langer open"), (AppResources.MenuTips, "Gft in de zomer"), (AppResources.MenuParks, "Milieupark Heerlen"), (AppResources.MenuStores, "Kringloop Heerlen") };
+            foreach (var (entry, item) in lists)
+                Assert.Contains(item, session.Send("menu", "tap " + entry));
+
+            session.Send("menu", "tap " + AppResources.MenuHome, "tap Settings", "tap " + AppResources.Save);
+            session.StopServer();
+
+            foreach (var (entry, item) in lists)
+                Assert.Contains(item, session.Send("menu", "tap " + entry));
+        }
+
+        [Fact]
+        public void TextsKeepTheirCachedCopyWhenTheRefreshOfAMinuteOldCopyFails()
+        {
+            using var session = new Session();
+            session.SetUp();
+            session.Send("menu", "tap " + AppResources.MenuContact, "menu", "tap " + AppResources.MenuAbout);
+            session.Send("menu", "tap " + AppResources.MenuStores, "tap " + AppResources.RecyclePickup, "back");
+
+            session.StopServer();
+            System.Threading.Thread.Sleep(TimeSpan.FromSeconds(61));
+
+            Assert.Contains("Kringloopwinkels nemen bruikbare spullen gratis in.", session.Send("tap " + AppResources.RecyclePickup));
+            Assert.Contains("Bel 045 000 0000", session.Send("menu", "tap " + AppResources.MenuContact));
+            Assert.Contains("Regio Parkstad haalt het afval op in Heerlen en Kerkrade.", session.Send("menu", "tap " + AppResources.MenuAbout));
         }
     }
 }
