@@ -25,6 +25,7 @@ namespace Torrito.Mobile.Afvalapp
         /// from a double tap.
         /// </summary>
         private bool openingPage;
+        private bool trackOpened;
 
         private ObservableRangeCollection<News> items;
         public ObservableRangeCollection<News> Items
@@ -58,10 +59,9 @@ namespace Torrito.Mobile.Afvalapp
             // list.
             if (!Items.Any() || ForceReload)
             {
+                // Tracked once the first items have arrived, so their count is known.
+                trackOpened = true;
                 GetAndRefreshData(ForceReload);
-                // The count is taken before the async load completes, so it reflects items already
-                // shown.
-                Analytics.TrackEvent("News opened", new System.Collections.Generic.Dictionary<string, string> {{"AmountOfItems", Items.Count().ToString()}, {"RegionKey", Settings.RegionKey}});
             }
         }
 
@@ -102,6 +102,11 @@ namespace Torrito.Mobile.Afvalapp
 
                     IsLoading = false;
                     HasData = Items.Count > 0;
+                    if (trackOpened)
+                    {
+                        trackOpened = false;
+                        Analytics.TrackEvent("News opened", new System.Collections.Generic.Dictionary<string, string> {{"AmountOfItems", Items.Count().ToString()}, {"RegionKey", Settings.RegionKey}});
+                    }
                 });
             },
             // A failed fetch leaves the shown and cached news as they were.

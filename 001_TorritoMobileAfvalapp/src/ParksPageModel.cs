@@ -24,6 +24,7 @@ namespace Torrito.Mobile.Afvalapp
     public class ParksPageModel : BasePageModel
     {
         private bool openingPage;
+        private bool trackOpened;
         private ICommand itemSelectedCommand;
         private ObservableRangeCollection<Park> items;
 
@@ -56,8 +57,9 @@ namespace Torrito.Mobile.Afvalapp
             // Loads only the first time or when a reload is requested.
             if (!Items.Any() || ForceReload)
             {
+                // Tracked once the first items have arrived, so their count is known.
+                trackOpened = true;
                 GetAndRefreshData(ForceReload);
-                Analytics.TrackEvent("Parks opened", new System.Collections.Generic.Dictionary<string, string> {{"AmountOfItems", Items.Count().ToString()}, {"RegionKey", Settings.RegionKey}});
             }
         }
 
@@ -95,6 +97,11 @@ namespace Torrito.Mobile.Afvalapp
 
                     IsLoading = false;
                     HasData = Items.Count > 0;
+                    if (trackOpened)
+                    {
+                        trackOpened = false;
+                        Analytics.TrackEvent("Parks opened", new System.Collections.Generic.Dictionary<string, string> {{"AmountOfItems", Items.Count().ToString()}, {"RegionKey", Settings.RegionKey}});
+                    }
                 });
             },
             // A failed fetch leaves the shown and cached parks as they were.

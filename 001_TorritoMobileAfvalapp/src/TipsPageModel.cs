@@ -20,6 +20,7 @@ namespace Torrito.Mobile.Afvalapp
     public class TipsPageModel : BasePageModel
     {
         private bool openingPage;
+        private bool trackOpened;
         private ObservableRangeCollection<Tip> items;
         public ObservableRangeCollection<Tip> Items { get => items; set { if (Equals(items, value)) return; items = value; RaisePropertyChanged(); } }
         private ICommand itemSelectedCommand;
@@ -47,12 +48,9 @@ namespace Torrito.Mobile.Afvalapp
             if (Items.Any() && !ForceReload)
                 return;
 
+            // Tracked once the first tips have arrived, so their count is known.
+            trackOpened = true;
             GetAndRefreshData(ForceReload);
-            Analytics.TrackEvent("Tips opened", new Dictionary<string, string>
-            {
-                { "AmountOfItems", Items.Count().ToString() },
-                { "RegionKey", Settings.RegionKey }
-            });
         }
         
         private async Task OpenTipDetails(object selectedItem)
@@ -90,6 +88,15 @@ namespace Torrito.Mobile.Afvalapp
                               Items.ReplaceRange(tips.OrderBy(x => x.Title).ToList());
                               IsLoading = false;
                               HasData = Items.Count > 0;
+                              if (trackOpened)
+                              {
+                                  trackOpened = false;
+                                  Analytics.TrackEvent("Tips opened", new Dictionary<string, string>
+                                  {
+                                      { "AmountOfItems", Items.Count().ToString() },
+                                      { "RegionKey", Settings.RegionKey }
+                                  });
+                              }
                           });
                       },
                       // A failed fetch leaves the shown and cached tips as they were.
