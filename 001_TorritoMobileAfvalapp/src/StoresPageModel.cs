@@ -22,6 +22,7 @@ namespace Torrito.Mobile.Afvalapp
     public class StoresPageModel : BasePageModel
     {
         private bool openingPage;
+        private bool trackOpened;
         private ObservableCollection<Grouping<string, RecycleItem>> _recycleItems;
         /// <summary>
         /// These two entries are built once per page model and are shown even when no stores are
@@ -60,13 +61,10 @@ namespace Torrito.Mobile.Afvalapp
         {
             base.ViewIsAppearing(sender, e);
             // The data is reloaded on every appearance, but the one-minute freshness check usually
-            // lets the cached list answer without a fetch.
+            // lets the cached list answer without a fetch. The opening is tracked once the first
+            // stores have arrived, so their count is known.
+            trackOpened = true;
             GetAndRefreshData(ForceReload);
-            Analytics.TrackEvent("Stores opened", new System.Collections.Generic.Dictionary<string, string>
-            {
-                { "AmountOfItems", 0.ToString() },
-                { "RegionKey", Settings.RegionKey }
-            });
         }
         
         private async Task OpenRecycleDetails(object recycleItem)
@@ -84,12 +82,12 @@ namespace Torrito.Mobile.Afvalapp
                 else
                     await CoreMethods.PushPageModel<RecycleItemDetailPageModel>(item, false, true);
 
-                // openingPage is only reset on success. If a push throws, the flag stays true
-                // until the page model is recreated.
                 openingPage = false;
             }
             catch (Exception)
             {
+                // A failed push must not block later selections.
+                openingPage = false;
             }
         }
 
@@ -120,6 +118,15 @@ namespace Torrito.Mobile.Afvalapp
                       {
                           try
                           {
+                              if (trackOpened)
+                              {
+                                  trackOpened = false;
+                                  Analytics.TrackEvent("Stores opened", new System.Collections.Generic.Dictionary<string, string>
+                                  {
+                                      { "AmountOfItems", stores.Count.ToString() },
+                                      { "RegionKey", Settings.RegionKey }
+                                  });
+                              }
                               var defaultItemsGroup = new Grouping<string, RecycleItem>(AppResources.PickupRetrieve, defaultRecycleItems);
                               var storesGroup = new Grouping<string, RecycleItem>(AppResources.Stores);
                               // If the list is empty, only the default group is shown and HasData
