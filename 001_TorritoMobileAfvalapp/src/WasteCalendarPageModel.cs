@@ -18,6 +18,7 @@ namespace Torrito.Mobile.Afvalapp
     /// </summary>
     public class WasteCalendarPageModel : BasePageModel
     {
+        private bool trackOpened;
         private DateTime _selectedDate;
         public DateTime SelectedDate {
             get => _selectedDate;
@@ -47,12 +48,9 @@ namespace Torrito.Mobile.Afvalapp
         {
             base.ViewIsAppearing(sender, e);
 
+            // Tracked once the first pickups have arrived, so their count is known.
+            trackOpened = true;
             GetAndRefreshData();
-            Analytics.TrackEvent("Waste calendar opened", new Dictionary<string, string>
-            {
-                { "AmountOfItems", Items.Count().ToString() },
-                { "RegionKey", Settings.RegionKey }
-            });
             // This is sent immediately with the items already present, then sent again after each
             // load. The view is told about items both before and after a refresh.
             MessagingCenter.Send<WasteCalendarPageModel>(this, "WasteCalenderItemFound");
@@ -89,6 +87,15 @@ namespace Torrito.Mobile.Afvalapp
                               Items.ReplaceRange(wasteCalendars.OrderBy(x => x.PickupDate));
                               IsLoading = false;
                               HasData = Items.Count > 0;
+                              if (trackOpened)
+                              {
+                                  trackOpened = false;
+                                  Analytics.TrackEvent("Waste calendar opened", new Dictionary<string, string>
+                                  {
+                                      { "AmountOfItems", Items.Count().ToString() },
+                                      { "RegionKey", Settings.RegionKey }
+                                  });
+                              }
                               MessagingCenter.Send<WasteCalendarPageModel>(this, "WasteCalenderItemFound");
                           });
                       }, ex => Device.BeginInvokeOnMainThread(() => { IsLoading = false; HasData = Items.Count > 0; }));

@@ -18,6 +18,7 @@ namespace Torrito.Mobile.Afvalapp
     /// </summary>
     public class WasteCollectionDetailPageModel : BasePageModel
     {
+        bool trackOpened;
         bool _onlyParks;
         public bool OnlyParks
         {
@@ -79,17 +80,11 @@ namespace Torrito.Mobile.Afvalapp
             base.ViewIsAppearing(sender, e);
 
             // Loads only when the list is still empty, so returning to the page keeps what is
-            // shown; AmountOfItems is read before the cache answers and is usually 0.
+            // shown; the opening is tracked once the first items have arrived.
             if (!Items.Any())
             {
+                trackOpened = true;
                 GetAndRefreshData();
-                Analytics.TrackEvent("Waste collection details opened", new Dictionary<string, string>
-                {
-                    { "AmountOfItems", Items.Count().ToString() },
-                    { "ShowParks", OnlyParks.ToString() },
-                    { "ShowBins", (!OnlyParks).ToString() },
-                    { "RegionKey", Settings.RegionKey }
-                });
             }
 
             // Park visits never show weights; for bins the setting is re-read on every appearance
@@ -131,6 +126,17 @@ namespace Torrito.Mobile.Afvalapp
                     
                     IsLoading = false;
                     HasData = Items.Count > 0;
+                    if (trackOpened)
+                    {
+                        trackOpened = false;
+                        Analytics.TrackEvent("Waste collection details opened", new Dictionary<string, string>
+                        {
+                            { "AmountOfItems", Items.Count().ToString() },
+                            { "ShowParks", OnlyParks.ToString() },
+                            { "ShowBins", (!OnlyParks).ToString() },
+                            { "RegionKey", Settings.RegionKey }
+                        });
+                    }
                 });
             }, ex => Device.BeginInvokeOnMainThread(() => { IsLoading = false; HasData = Items.Count > 0; }));
         }

@@ -20,6 +20,7 @@ namespace Torrito.Mobile.Afvalapp
     public class WasteDisposalPageModel : BasePageModel
     {
         bool openingPage;
+        bool trackOpened;
 
         ICommand _openLegendCommand;
         public ICommand OpenLegendCommand => _openLegendCommand ?? (_openLegendCommand = new Command(async (arg) => await OpenLegend(), x => !openingPage ));
@@ -83,12 +84,9 @@ namespace Torrito.Mobile.Afvalapp
                 // map but keeps the loaded list.
                 if (!Items.Any())
                 {
+                    // Tracked once the first containers have arrived, so their count is known.
+                    trackOpened = true;
                     GetAndRefreshData();
-                    Analytics.TrackEvent("Waste disposal opened", new Dictionary<string, string>
-                    {
-                        { "AmountOfItems", Items.Count().ToString() },
-                        { "RegionKey", Settings.RegionKey }
-                    });                
                 }
             }
         }
@@ -170,6 +168,15 @@ namespace Torrito.Mobile.Afvalapp
                     
                     IsLoading = false;
                     HasData = Items.Count > 0;
+                    if (trackOpened)
+                    {
+                        trackOpened = false;
+                        Analytics.TrackEvent("Waste disposal opened", new Dictionary<string, string>
+                        {
+                            { "AmountOfItems", Items.Count().ToString() },
+                            { "RegionKey", Settings.RegionKey }
+                        });
+                    }
                 });
             }, ex => Device.BeginInvokeOnMainThread(() => { IsLoading = false; HasData = Items.Count > 0; }));
         }

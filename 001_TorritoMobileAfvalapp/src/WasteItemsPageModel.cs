@@ -16,6 +16,7 @@ namespace Torrito.Mobile.Afvalapp
     public class WasteItemsPageModel : BasePageModel
     {
         private bool openingPage;
+        private bool trackOpened;
         private string filter;
         private List<WasteItem> allItems;
 
@@ -95,13 +96,10 @@ namespace Torrito.Mobile.Afvalapp
             // detail page keeps the current list and filter.
             if (!allItems.Any() || ForceReload)
             {
+                // The fetch below is asynchronous, so the opening is tracked once the first items
+                // have arrived and their count is known.
+                trackOpened = true;
                 GetAndRefreshData(ForceReload);
-                // The fetch above is asynchronous, so AmountOfItems reflects the list as it was
-                // before this load, which is 0 on the first visit.
-                Analytics.TrackEvent("Waste items opened", new Dictionary<string, string> {
-                    { "AmountOfItems", Items.Count().ToString() },
-                    { "RegionKey", Settings.RegionKey }
-                });
             }
         }
 
@@ -143,6 +141,14 @@ namespace Torrito.Mobile.Afvalapp
 
                         IsLoading = false;
                         HasData = Items.Count > 0;
+                        if (trackOpened)
+                        {
+                            trackOpened = false;
+                            Analytics.TrackEvent("Waste items opened", new Dictionary<string, string> {
+                                { "AmountOfItems", Items.Count().ToString() },
+                                { "RegionKey", Settings.RegionKey }
+                            });
+                        }
                     });
                 }, ex => Device.BeginInvokeOnMainThread(() => { IsLoading = false; HasData = Items.Count > 0; }));
         }
