@@ -93,9 +93,10 @@ namespace Torrito.Mobile.Afvalapp
                         else
                         {
                             // The flag is set before switching so the settings page knows it was
-                            // opened at startup.
+                            // opened at startup. The continuation runs on a pool thread, so the
+                            // page is swapped on the main thread.
                             Settings.StartedWithSettings = true;
-                            SwitchToSettingsPage();
+                            Device.BeginInvokeOnMainThread(SwitchToSettingsPage);
                         }
                     });
             }

@@ -299,6 +299,7 @@ namespace Torrito.Mobile.Afvalapp
 		ICommand openReportDetailItemCommand;
 
 		bool didCheckHasReports;
+		bool didSubscribePersonalInformation;
 		bool _firstLoad = true;
 
 		string _streetHouseNumber;
@@ -379,22 +380,25 @@ namespace Torrito.Mobile.Afvalapp
 			GetPersonalData();
 			await GetRemoteWasteReportCategoriesAsync();
 
-			// This subscription is added on every appearance, so each time the page shows again
-			// another handler may be registered for the same message.
-			MessagingService.Current.Subscribe("PersonalInformationChanged", _ =>
+			// Subscribed on the first appearance only, so one message runs one reload.
+			if (!didSubscribePersonalInformation)
 			{
-				Task.Factory.StartNew(() =>
+				didSubscribePersonalInformation = true;
+				MessagingService.Current.Subscribe("PersonalInformationChanged", _ =>
 				{
-					GetWasteCalendarData();
-				});
+					Task.Factory.StartNew(() =>
+					{
+						GetWasteCalendarData();
+					});
 
-				Task.Factory.StartNew(() =>
-				{
-					GetNewsData();
-				});
+					Task.Factory.StartNew(() =>
+					{
+						GetNewsData();
+					});
 
-				GetPersonalData();
-			});
+					GetPersonalData();
+				});
+			}
 
 			// The reporting-allowed check runs only on the first appearance; later changes arrive
 			// through the AllowReportingChanged message.
@@ -467,7 +471,9 @@ namespace Torrito.Mobile.Afvalapp
 					// time, comparing against the date captured when this page model was built.
 					SetWasteCalendarInfo(wasteCalendars.Where(x => x.PickupDate >= today).ToList());
 					IsCalendarLoading = false;
-				});
+				},
+				// A failed fetch ends the loading state and leaves the shown calendar.
+				ex => IsCalendarLoading = false);
 		}
 
 		async Task<List<WasteCalendar>> GetRemoteWasteCalendarsAsync()
@@ -476,9 +482,8 @@ namespace Torrito.Mobile.Afvalapp
 			{
 				if (!CrossConnectivity.Current.IsConnected)
 				{
-					// Returning an empty list instead of throwing means a failed fetch still
-					// yields a value. Because GetAndFetchLatest stores what the fetch returns, an
-					// empty result can replace the cached calendar.
+					// Offline the predicate never fetches while a calendar is cached, so this
+					// empty list only fills an empty cache.
 					return new List<WasteCalendar>();
 				}
 
@@ -487,7 +492,8 @@ namespace Torrito.Mobile.Afvalapp
 				var calendarItems = await api.GetWasteCalendars();
 				return calendarItems;
 			}
-			catch (Exception) { return new List<WasteCalendar>(); }
+			// A failed request is rethrown, so the cache keeps the calendar it has.
+			catch (Exception) { throw; }
 			finally
 			{
 				HideNetworkActivityIndicator();

@@ -244,8 +244,8 @@ namespace Torrito.Mobile.Afvalapp
                 {
                     CheckHasInstallId();
                 });
-                // StartNew with an async lambda returns Task<Task>; nothing awaits it, so
-                // exceptions other than ApiException are not observed.
+                // StartNew with an async lambda returns Task<Task>; nothing awaits it, so the
+                // remote checks catch their own errors.
                 Task.Factory.StartNew(async () =>
                 {
                     await CheckIsInstallIdRemoteRegistered();
@@ -304,11 +304,11 @@ namespace Torrito.Mobile.Afvalapp
                     await api.GetInstallation(Settings.InstallId);
                     IsInstallIdRemoteRegistered = true;
                 }
-                catch (ApiException ex)
+                catch (Exception ex)
                 {
-                    // A 404 means the installation is not registered; other API errors leave the
-                    // previous value, which is false unless set before.
-                    IsInstallIdRemoteRegistered &= ex.StatusCode != HttpStatusCode.NotFound;
+                    // A 404 means the installation is not registered; other errors, a network
+                    // failure too, leave the previous value, which is false unless set before.
+                    IsInstallIdRemoteRegistered &= (ex as ApiException)?.StatusCode != HttpStatusCode.NotFound;
                 }
             }
             CheckingIsInstallIdRemoteRegistered = false;
@@ -336,11 +336,11 @@ namespace Torrito.Mobile.Afvalapp
                     CheckIsAlarmEnabled(alarm);
                     CheckIsAlarmSavedLocal(alarm);
                 }
-                catch (ApiException ex)
+                catch (Exception ex)
                 {
                     // Without a fetched alarm there is nothing to compare, so enabled and
                     // saved-local are reported as false.
-                    IsAlarmSavedRemote &= ex.StatusCode != HttpStatusCode.NotFound;
+                    IsAlarmSavedRemote &= (ex as ApiException)?.StatusCode != HttpStatusCode.NotFound;
                     IsAlarmEnabled = false;
                     IsAlarmSavedLocal = false;
                 }

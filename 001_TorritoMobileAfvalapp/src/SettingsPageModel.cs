@@ -414,8 +414,8 @@ namespace Torrito.Mobile.Afvalapp
             }
 
             // Settings.RegionKey is set before the remote call so that GetRemoteRegionInfoAsync
-            // fetches the new region. On any exception it is put back to the previous key before
-            // rethrowing, so a failed fetch leaves the stored region unchanged.
+            // fetches the new region. On no result or any exception it is put back to the
+            // previous key, so a failed fetch leaves the stored region unchanged.
             if (Settings.RegionKey != RegionKey)
             {
                 var originalRegionKey = Settings.RegionKey;
@@ -451,8 +451,8 @@ namespace Torrito.Mobile.Afvalapp
                     }
                     else
                     {
-                        // Returning false here leaves Settings.RegionKey set to the new key,
-                        // because only the catch block puts the original back.
+                        // The unsupported key is not kept, as the other settings stay old.
+                        Settings.RegionKey = originalRegionKey;
                         Settings.HasCompletedSettings = false;
                         Afvalapp.Helpers.MessagingUtils.SendErrorAlert(Resx.AppResources.RegionNotSupported);
                         return false;

@@ -48,5 +48,21 @@ namespace Torrito.Mobile.Afvalapp.Tests
             var installId = session.BackEnd.Registrations.Single().InstallationId;
             Assert.Contains(installId, session.Send("tap " + AppResources.CheckHasInstallId));
         }
+
+        [Fact]
+        public void ThePushChecksFinishWhenTheServerCannotBeReached()
+        {
+            using var session = new Session();
+            session.SetUp(card: "12345");
+            session.Send("menu", "tap " + AppResources.MenuAboutThisApp);
+            session.StopServer();
+
+            var checks = session.Send("tap " + AppResources.VersionNr, "tap " + AppResources.VersionNr, "tap " + AppResources.VersionNr,
+                "tap " + AppResources.VersionNr, "tap " + AppResources.VersionNr, "tap " + AppResources.VersionNr);
+
+            Assert.StartsWith(Title(AppResources.TitlePushCheckPage), checks);
+            Assert.DoesNotContain("(busy)", checks);
+            Assert.Equal("image: check.png", Result(checks, AppResources.CheckHasInstallId));
+        }
     }
 }
