@@ -59,23 +59,22 @@ namespace Torrito.Mobile.Afvalapp.Droid.DependencyServices
         }
 
         /// <summary>
-        /// Holds the action only weakly. If the delegate has been collected, Run does nothing.
+        /// Holds the action until Run, as nothing else keeps the delegate alive.
         /// </summary>
         private class HibernationResultRunnable : Java.Lang.Object, Java.Lang.IRunnable
         {
             private readonly int _appRestrictionsStatus;
-            private readonly WeakReference<Action<int>> _actionRef;
+            private readonly Action<int> _action;
 
             public HibernationResultRunnable(int appRestrictionsStatus, Action<int> action)
             {
                 _appRestrictionsStatus = appRestrictionsStatus;
-                _actionRef = new WeakReference<Action<int>>(action);
+                _action = action;
             }
 
             public void Run()
             {
-                _actionRef.TryGetTarget(out Action<int> action);
-                action?.Invoke(_appRestrictionsStatus);
+                _action?.Invoke(_appRestrictionsStatus);
             }
         }
     }
