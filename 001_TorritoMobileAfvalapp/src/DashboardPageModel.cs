@@ -448,7 +448,7 @@ namespace Torrito.Mobile.Afvalapp
 
 		public void GetWasteCalendarData(bool force = false)
 		{
-			IsCalendarLoading = true;
+			Device.BeginInvokeOnMainThread(() => IsCalendarLoading = true);
 
 			BlobCache.LocalMachine.GetAndFetchLatest(
 				key: "wasteCalendar",
@@ -464,16 +464,18 @@ namespace Torrito.Mobile.Afvalapp
 					// 12 hours. Offline, the cached copy is the only emission.
 					return force || age > TimeSpan.FromHours(12);
 				})
-				.Subscribe(wasteCalendars =>
+				.Subscribe(wasteCalendars => Device.BeginInvokeOnMainThread(() =>
 				{
 					// The cache emits twice: first the stored copy, then the fetched one when the
 					// predicate allows. Both pass through here, so past pickups are dropped each
 					// time, comparing against the date captured when this page model was built.
+					// Bound properties are set on the main thread, as GetWasteCalendarData may run
+					// on a background task.
 					SetWasteCalendarInfo(wasteCalendars.Where(x => x.PickupDate >= today).ToList());
 					IsCalendarLoading = false;
-				},
+				}),
 				// A failed fetch ends the loading state and leaves the shown calendar.
-				ex => IsCalendarLoading = false);
+				ex => Device.BeginInvokeOnMainThread(() => IsCalendarLoading = false));
 		}
 
 		async Task<List<WasteCalendar>> GetRemoteWasteCalendarsAsync()
@@ -502,7 +504,7 @@ namespace Torrito.Mobile.Afvalapp
 
 		void GetNewsData(bool force = false)
 		{
-			IsNewsLoading = true;
+			Device.BeginInvokeOnMainThread(() => IsNewsLoading = true);
 
 			BlobCache.LocalMachine.GetAndFetchLatest(
 				key: "news",
@@ -532,7 +534,9 @@ namespace Torrito.Mobile.Afvalapp
 						IsNewsLoading = false;
 						RaisePropertyChanged(nameof(ShowCalendarOrReports));
 					});
-				});
+				},
+				// A failed fetch ends the loading state and leaves the shown news item.
+				ex => Device.BeginInvokeOnMainThread(() => IsNewsLoading = false));
 		}
 
 		async Task<List<News>> GetRemoteNewsAsync()
@@ -549,7 +553,8 @@ namespace Torrito.Mobile.Afvalapp
 				var newsItems = await api.GetNews(App.Language);
 				return newsItems;
 			}
-			catch (Exception) { return new List<News>(); }
+			// A failed request is rethrown, so the cache keeps the news it has.
+			catch (Exception) { throw; }
 			finally
 			{
 				HideNetworkActivityIndicator();

@@ -238,23 +238,21 @@ namespace Torrito.Mobile.Afvalapp
             // When offline no check runs and every result stays false.
             if (CrossConnectivity.Current.IsConnected)
             {
-                // The checks start on separate tasks and run at the same time; the property
-                // setters may therefore fire from background threads.
-                Task.Factory.StartNew(() =>
+                // The checks start on the main thread, so the bound properties are set there, and
+                // run at the same time while they await.
+                Device.BeginInvokeOnMainThread(() =>
                 {
                     CheckHasInstallId();
                 });
-                // StartNew with an async lambda returns Task<Task>; nothing awaits it, so the
-                // remote checks catch their own errors.
-                Task.Factory.StartNew(async () =>
+                Device.BeginInvokeOnMainThread(async () =>
                 {
                     await CheckIsInstallIdRemoteRegistered();
                 });
-                Task.Factory.StartNew(async () =>
+                Device.BeginInvokeOnMainThread(async () =>
                 {
                     await CheckIsLocalPushEnabled();
                 });
-                Task.Factory.StartNew(async () =>
+                Device.BeginInvokeOnMainThread(async () =>
                 {
                     await CheckIsAlarmSavedRemote();
                 });

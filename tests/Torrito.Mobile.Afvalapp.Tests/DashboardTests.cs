@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.Linq;
+using System.Threading;
 using Server;
 using Xunit;
 using AppResources = Torrito.Mobile.Afvalapp.Resx.AppResources;
@@ -63,6 +65,24 @@ namespace Torrito.Mobile.Afvalapp.Tests
             Assert.StartsWith(Title(AppResources.TitleReportDetailPage), session.Send("tap Volle container"));
             Assert.StartsWith(Title(AppResources.TitleDashboardPage), session.Send("back"));
             Assert.StartsWith(Title(AppResources.TitleNewsDetailPage), session.Send("tap Milieupark langer open"));
+        }
+
+        [Fact]
+        public void BackOnTheDashboardWhenTheServerFailsThePickupsAndTheNewsStay()
+        {
+            using var session = new Session();
+            session.SetUp(card: "12345");
+            var newsStored = Stopwatch.StartNew();
+            // After a save the dashboard fetches its calendar on each appearance; news over a minute old is fetched again.
+            Assert.StartsWith(Title(AppResources.TitleDashboardPage), session.Send("tap " + AppResources.ChangeMyData, "tap " + AppResources.Save));
+            Thread.Sleep(TimeSpan.FromSeconds(62) - newsStored.Elapsed);
+            session.StopServer();
+
+            var dashboard = session.Send("menu", "tap " + AppResources.MenuAboutThisApp, "menu", "tap " + AppResources.MenuHome);
+
+            Assert.StartsWith(Title(AppResources.TitleDashboardPage), dashboard);
+            Assert.Contains(AppResources.WasteTypeBio, dashboard);
+            Assert.Contains("Milieupark langer open", dashboard);
         }
 
         [Fact]
