@@ -81,7 +81,10 @@ namespace Torrito.Mobile.Afvalapp
                     {
                         if (validatedCivilian.Exception != null)
                         {
-                            throw validatedCivilian.Exception.InnerException;
+                            // Nothing observes this continuation, so the failure is tracked here;
+                            // the check runs again on the next start.
+                            Crashes.TrackError(validatedCivilian.Exception.InnerException);
+                            return;
                         }
 
                         if (validatedCivilian.Result != null)

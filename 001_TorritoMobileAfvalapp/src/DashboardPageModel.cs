@@ -284,10 +284,9 @@ namespace Torrito.Mobile.Afvalapp
 
 		bool openingPage;
 		/// <summary>
-		/// Date only, set once when the page model is created. If the page stays alive past
-		/// midnight, yesterday's pickups stay visible.
+		/// Date only, read on each use, so past pickups drop off after midnight too.
 		/// </summary>
-		DateTime today = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
+		DateTime today { get { return new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day); } }
 		News newsItem;
 
 
@@ -468,9 +467,8 @@ namespace Torrito.Mobile.Afvalapp
 				{
 					// The cache emits twice: first the stored copy, then the fetched one when the
 					// predicate allows. Both pass through here, so past pickups are dropped each
-					// time, comparing against the date captured when this page model was built.
-					// Bound properties are set on the main thread, as GetWasteCalendarData may run
-					// on a background task.
+					// time, comparing against today's date. Bound properties are set on the main
+					// thread, as GetWasteCalendarData may run on a background task.
 					SetWasteCalendarInfo(wasteCalendars.Where(x => x.PickupDate >= today).ToList());
 					IsCalendarLoading = false;
 				}),

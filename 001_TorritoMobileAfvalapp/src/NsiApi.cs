@@ -48,8 +48,11 @@ namespace Torrito.Mobile.Afvalapp
         {
             try
             {
-                var result = RestService.For<INsiApi>(CreateUnauthenticatedClient(), RefitSettings);
-                return await result.VerifyCivilian(civilianToValidate);
+                using (var httpClient = CreateUnauthenticatedClient())
+                {
+                    var result = RestService.For<INsiApi>(httpClient, RefitSettings);
+                    return await result.VerifyCivilian(civilianToValidate);
+                }
             }
             catch (ApiException)
             {
@@ -80,7 +83,7 @@ namespace Torrito.Mobile.Afvalapp
         private HttpClient CreateUnauthenticatedClient()
         {
             // A new HttpClient is made on every call and never cached, so it never carries an
-            // Authorization header, whatever state the shared client is in.
+            // Authorization header, whatever state the shared client is in. The caller disposes it.
             var httpClient = new HttpClient
             {
                 BaseAddress = new Uri(Constants.NsiApiBaseUrl),
