@@ -22,10 +22,9 @@ namespace Torrito.Mobile.Afvalapp.Droid
 
 		public CultureInfo GetCurrentCultureInfo()
 		{
-			var netLanguage = "en";
             var androidLocale = Locale.Default;
             // Android writes locales like "nl_NL", while .NET expects "nl-NL".
-            netLanguage = AndroidToDotnetLanguage(androidLocale.ToString().Replace("_", "-")); //2 letter android language doesn't work with globalization
+            var netLanguage = AndroidToDotnetLanguage(androidLocale.ToString().Replace("_", "-")); //2 letter android language doesn't work with globalization
 
             CultureInfo ci = null;
             // Tries the full tag first, then the fallback language code, and finally "en", so a

@@ -75,7 +75,7 @@ namespace Torrito.Mobile.Afvalapp.Droid
                 {
                     // Tags look like "lang:nl" and, if a region is set, also "region:" followed by
                     // the region key.
-                    Installation push = new Installation { 
+                    Installation installation = new Installation { 
                                         InstallationId = Settings.InstallId,
                                         Platform = "gcm",
                                         PushChannel = deviceToken,
@@ -84,10 +84,10 @@ namespace Torrito.Mobile.Afvalapp.Droid
 
                     if (!String.IsNullOrEmpty(Settings.RegionKey))
                     {
-                        push.Tags.Add("region:" + Settings.RegionKey);
+                        installation.Tags.Add("region:" + Settings.RegionKey);
                     }
 
-                    var result = await notificationsApi.Register(push);
+                    var result = await notificationsApi.Register(installation);
                 
                     // Registration counts as successful only when the backend returns the same
                     // installation id.

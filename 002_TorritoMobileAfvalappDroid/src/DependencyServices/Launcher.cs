@@ -35,8 +35,7 @@ namespace Torrito.Mobile.Afvalapp.Droid.DependencyServices
 
             // NewTask is needed because the activity is started from the application context, not
             // from an Activity.
-            var flags = ActivityFlags.ClearTop | ActivityFlags.NewTask;
-            intent.SetFlags(flags);
+            intent.SetFlags(ActivityFlags.ClearTop | ActivityFlags.NewTask);
 
             Xamarin.Essentials.Platform.AppContext.StartActivity(intent);
             return Task.CompletedTask;

@@ -120,8 +120,8 @@ namespace Torrito.Mobile.Afvalapp.Droid.Notifications
             // Channel choice: a param selects news. Without one, text containing "melding" or
             // "report" (case-sensitive) selects reports; anything else selects alarm.
             var channelId = string.IsNullOrEmpty(parameter)
-                    ? message.Contains("melding") || message.Contains("report") ? "nl.torrito.afvalapp.reports" : "nl.torrito.afvalapp.alarm"
-                : "nl.torrito.afvalapp.news";
+                    ? message.Contains("melding") || message.Contains("report") ? FcmKeys.UserReportNotificationChannelId : FcmKeys.AlarmNotificationChannelId
+                : FcmKeys.NewsNotificationChannelId;
 
             // From Android 8 (O) the channel decides sound and vibration. Older versions get all
             // defaults through SetDefaults instead.
@@ -167,7 +167,6 @@ namespace Torrito.Mobile.Afvalapp.Droid.Notifications
             int notificationIdWithDuplicateMessage = -1;
             foreach (var notification in notifications)
             {
-                var notificationId = notification.Id;
                 var bundle = notification.Notification.Extras;
                 // Bundle values are read generically because the text extra may come back as a
                 // char sequence, not a plain string.

@@ -26,8 +26,8 @@ namespace Torrito.Mobile.Afvalapp.Droid.Renderers
 
             // Only FixedFontLabel is resized; any other label returns here with the base
             // rendering.
-            var coloredLabel = e.NewElement as FixedFontLabel;
-            if (coloredLabel == null)
+            var fixedFontLabel = e.NewElement as FixedFontLabel;
+            if (fixedFontLabel == null)
             {
                 return;
             }
@@ -37,7 +37,7 @@ namespace Torrito.Mobile.Afvalapp.Droid.Renderers
             var densityDpi = fontService.GetDensityDpi();
             // Sizes are in dip, so they scale with screen density but not with the system
             // font-size setting, which only affects sp units.
-            switch (coloredLabel.FixedFontSize)
+            switch (fixedFontLabel.FixedFontSize)
             {
                 case NamedSize.Micro:
                     Control.SetTextSize(ComplexUnitType.Dip, 12f);

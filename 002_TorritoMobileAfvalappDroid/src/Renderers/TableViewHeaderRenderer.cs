@@ -27,20 +27,20 @@ namespace Torrito.Mobile.Afvalapp.Droid.Renderers
 
         private class CustomHeaderTableViewModelRenderer : TableViewModelRenderer
 		{   
-			private readonly TableView coloredTableView;
+			private readonly TableView tableView;
             public CustomHeaderTableViewModelRenderer(Context context, Android.Widget.ListView listView, TableView view)
 				: base(context, listView, view)
 			{
-				coloredTableView = view;
+				tableView = view;
 			}
 
 			public override Android.Views.View GetView(int position, Android.Views.View convertView, ViewGroup parent)
 			{
 				var cell = base.GetView(position, convertView, parent);
-				var CustomCell = GetCellForPosition(position);
+				var formsCell = GetCellForPosition(position);
 
 				// This is an exact type match, so TextCell subclasses keep the default look.
-				if (CustomCell.GetType() == typeof(TextCell))
+				if (formsCell.GetType() == typeof(TextCell))
 				{
 					try
 					{
@@ -51,20 +51,20 @@ namespace Torrito.Mobile.Afvalapp.Droid.Renderers
                         // at index 0. The outer child 1 is the divider line. A different layout
                         // makes a cast yield null, the catch swallows the exception, and the row
                         // keeps its default styling.
-                        var text = ((LinearLayout)layout.GetChildAt(0) as LinearLayout)
+                        var textContainer = ((LinearLayout)layout.GetChildAt(0))
                                    .GetChildAt(1) as LinearLayout;
 
-                        var textView = text.GetChildAt(0) as TextView;
+                        var textView = textContainer.GetChildAt(0) as TextView;
 
-                        var underScore = layout.GetChildAt(1);
+                        var divider = layout.GetChildAt(1);
 
                         // Both keys must exist in the application resources as Color. A missing
                         // key or wrong type throws and is swallowed below.
-                        Color colorDarkBlue = (Color)Application.Current.Resources["MainTextColor"];
-                        Color colorByaPrimary = (Color)Application.Current.Resources["BackgroundColor"];
+                        Color mainTextColor = (Color)Application.Current.Resources["MainTextColor"];
+                        Color backgroundColor = (Color)Application.Current.Resources["BackgroundColor"];
 
-                        layout.SetBackgroundColor(colorByaPrimary.ToAndroid());
-                        textView.SetTextColor(colorDarkBlue.ToAndroid());
+                        layout.SetBackgroundColor(backgroundColor.ToAndroid());
+                        textView.SetTextColor(mainTextColor.ToAndroid());
                         textView.TextAlignment = Android.Views.TextAlignment.ViewStart;
                         textView.Gravity = GravityFlags.Start;
 
@@ -73,7 +73,7 @@ namespace Torrito.Mobile.Afvalapp.Droid.Renderers
                         textView.TextSize = 16f;
                         textView.SetTypeface(Android.Graphics.Typeface.Default, TypefaceStyle.Bold);
                         
-                        underScore.SetBackgroundColor(colorDarkBlue.ToAndroid());
+                        divider.SetBackgroundColor(mainTextColor.ToAndroid());
 					}
 					catch (Exception)
 					{
