@@ -77,21 +77,21 @@ namespace Torrito.Mobile.Afvalapp
 
                 var nsiApi = new NsiApi();
                 nsiApi.VerifyCivilian(civilian)
-                    .ContinueWith(validatedCivilian =>
+                    .ContinueWith(verifyTask =>
                     {
-                        if (validatedCivilian.Exception != null)
+                        if (verifyTask.Exception != null)
                         {
                             // Nothing observes this continuation, so the failure is tracked here;
                             // the check runs again on the next start.
-                            Crashes.TrackError(validatedCivilian.Exception.InnerException);
+                            Crashes.TrackError(verifyTask.Exception.InnerException);
                             return;
                         }
 
-                        if (validatedCivilian.Result != null)
+                        if (verifyTask.Result != null)
                         {
-                            Settings.CityId = validatedCivilian.Result.MunicipalityId;
-                            Settings.SubjectCode = validatedCivilian.Result.SubjectCode;
-                            Settings.ObjectCode = validatedCivilian.Result.ObjectCode;
+                            Settings.CityId = verifyTask.Result.MunicipalityId;
+                            Settings.SubjectCode = verifyTask.Result.SubjectCode;
+                            Settings.ObjectCode = verifyTask.Result.ObjectCode;
                         }
                         else
                         {
@@ -203,10 +203,9 @@ namespace Torrito.Mobile.Afvalapp
 
         protected override void OnStart()
         {
-            var installId = Settings.InstallId;
             // An empty-Guid InstallId marks a first launch. The new ID is the Guid without dashes,
             // so it is 32 hex characters.
-            if (installId == Guid.Empty.ToString())
+            if (Settings.InstallId == Guid.Empty.ToString())
             {
                 Settings.InstallId = Guid.NewGuid().ToString().Replace("-", "");
 

@@ -23,20 +23,20 @@ namespace Torrito.Mobile.Afvalapp
         {
             // Every method builds a fresh Refit proxy but shares the cached client and its default
             // headers.
-            var result = RestService.For<INsiApi>(CreateClient(), RefitSettings);
-            return await result.GetWasteCollections();
+            var api = RestService.For<INsiApi>(CreateClient(), RefitSettings);
+            return await api.GetWasteCollections();
         } 
 
         public async Task<List<WasteCalendarType>> GetWasteCalendarTypes(string objectCode, int year)
         {
-            var result = RestService.For<INsiApi>(CreateClient(), RefitSettings);
-            return await result.GetWasteCalendarTypes(objectCode, year);
+            var api = RestService.For<INsiApi>(CreateClient(), RefitSettings);
+            return await api.GetWasteCalendarTypes(objectCode, year);
         }
 
         public async Task<List<string>> GetAdditions(string zipCode, int houseNr)
         {
-            var result = RestService.For<INsiApi>(CreateClient(), RefitSettings);
-            return await result.GetAdditions(zipCode, houseNr);
+            var api = RestService.For<INsiApi>(CreateClient(), RefitSettings);
+            return await api.GetAdditions(zipCode, houseNr);
         }
 
         /// <summary>
@@ -50,8 +50,8 @@ namespace Torrito.Mobile.Afvalapp
             {
                 using (var httpClient = CreateUnauthenticatedClient())
                 {
-                    var result = RestService.For<INsiApi>(httpClient, RefitSettings);
-                    return await result.VerifyCivilian(civilianToValidate);
+                    var api = RestService.For<INsiApi>(httpClient, RefitSettings);
+                    return await api.VerifyCivilian(civilianToValidate);
                 }
             }
             catch (ApiException)
@@ -62,20 +62,20 @@ namespace Torrito.Mobile.Afvalapp
 
         public async Task<List<WasteCalendar>> GetWasteCalendarsByYear(int year)
         {
-            var result = RestService.For<INsiApi>(CreateClient(), RefitSettings);
-            return await result.GetWasteCalendarsByYear(year);
+            var api = RestService.For<INsiApi>(CreateClient(), RefitSettings);
+            return await api.GetWasteCalendarsByYear(year);
         }
 
         public async Task<List<WasteCalendar>> GetWasteCalendars()
         {
-            var result = RestService.For<INsiApi>(CreateClient(), RefitSettings);
-            return await result.GetWasteCalendars();
+            var api = RestService.For<INsiApi>(CreateClient(), RefitSettings);
+            return await api.GetWasteCalendars();
         }
 
         public async Task<List<WasteDisposal>> GetWasteDisposals()
         {
-            var result = RestService.For<INsiApi>(CreateClient(), RefitSettings);
-            return await result.GetWasteDisposals();
+            var api = RestService.For<INsiApi>(CreateClient(), RefitSettings);
+            return await api.GetWasteDisposals();
         }
 
 

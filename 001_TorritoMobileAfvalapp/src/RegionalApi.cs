@@ -21,26 +21,26 @@ namespace Torrito.Mobile.Afvalapp
 
         public async Task<List<Park>> GetParks(string language)
         {
-            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
-            return await result.GetParks(language);
+            var api = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
+            return await api.GetParks(language);
         }
         public async Task<List<News>> GetNews(string language)
         {
-            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
-            return await result.GetNews(language);
+            var api = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
+            return await api.GetNews(language);
         }
 
         public async Task<News> GetNewsById(long id, string language)
         {
-            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
-            return await result.GetNewsById(id, language);
+            var api = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
+            return await api.GetNewsById(id, language);
 
         }
 
         public async Task<List<Store>> GetStores(string language)
         {
-            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
-            return await result.GetStores(language);
+            var api = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
+            return await api.GetStores(language);
         }
         /// <summary>
         /// Only some methods default the language to "en-US"; GetParks, GetNews, GetNewsById and
@@ -48,51 +48,51 @@ namespace Torrito.Mobile.Afvalapp
         /// </summary>
         public async Task<List<ApplicationText>> GetTexts(string language = "en-US")
         {
-            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
-            return await result.GetTexts(language);
+            var api = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
+            return await api.GetTexts(language);
         }
 
         public async Task<List<ApplicationText>> GetTextsByType(ApplicationTextType type, string language = "en-US")
         {
-            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
-            return await result.GetTextsByType(type, language);
+            var api = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
+            return await api.GetTextsByType(type, language);
         }
 
         public async Task<List<Tip>> GetTips(string language = "en-US")
         {
-            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
-            return await result.GetTips(language);
+            var api = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
+            return await api.GetTips(language);
         }
 
         public async Task<Region> GetRegion()
         {
-            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
-            return await result.GetRegion();
+            var api = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
+            return await api.GetRegion();
         }
 
         public async Task<List<WasteItem>> GetWasteItems(string language = "en-US")
         {
-            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
-            return await result.GetWasteItems(language);
+            var api = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
+            return await api.GetWasteItems(language);
         }
 
         public async Task<NsiSettings> GetNsiSettings()
         {
-            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
-            return await result.GetNsiSettings();
+            var api = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
+            return await api.GetNsiSettings();
         }
 
         public async Task<HttpResponseMessage> SendAppUsageLog(AppUsage appUsageEntry)
         {
-            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
-            return await result.SendAppUsageLog(appUsageEntry);
+            var api = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
+            return await api.SendAppUsageLog(appUsageEntry);
         }
 
 
         public async Task<List<UserReportCategory>> GetUserReportCategories(long cityId, string language = "en-US")
         {
-            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
-            return await result.GetUserReportCategories(cityId, language);
+            var api = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
+            return await api.GetUserReportCategories(cityId, language);
         }
 
 
@@ -104,8 +104,8 @@ namespace Torrito.Mobile.Afvalapp
         {
             try
             {
-                var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
-                return await result.GetUserReports(objectCode, subjectCode, yearFilter, language);
+                var api = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
+                return await api.GetUserReports(objectCode, subjectCode, yearFilter, language);
             }
             catch (Exception)
             {
@@ -118,7 +118,7 @@ namespace Torrito.Mobile.Afvalapp
         /// sorted newest first by DateCreated and capped at maxAmount, so of 5 reports the 3 newest
         /// come back. A maxAmount of 0 or below gives an empty list.
         /// </summary>
-        public async Task<List<UserReport>> GetRecentUserReports(string objectCode, string subjectCode, int yearFilter = 0, string language = "en-US", int maxAmount = 3)
+        public async Task<List<UserReport>> GetRecentUserReports(string objectCode, string subjectCode, int yearFilter = 0, string language = "en-US", int maxAmount = Constants.MaxShownRecentReportsInHome)
         {
             if (objectCode == null)
             {
@@ -154,8 +154,8 @@ namespace Torrito.Mobile.Afvalapp
 
         public async Task<UserReport> SendUserReport(UserReport userReport)
         {
-            var result = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
-            return await result.SendUserReport(userReport);
+            var api = RestService.For<IRegionalApi>(CreateClient(), RefitSettings);
+            return await api.SendUserReport(userReport);
         }
 
         /// <summary>

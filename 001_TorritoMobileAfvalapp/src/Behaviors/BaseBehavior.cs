@@ -48,9 +48,9 @@ namespace Torrito.Mobile.Afvalapp.Behaviors
         /// <summary>
         /// AssociatedObject is set before OnAttach, so subclasses can use it there.
         /// </summary>
-        public virtual void Attach(BindableObject dependencyObject)
+        public virtual void Attach(BindableObject associatedObject)
         {
-            AssociatedObject = dependencyObject;
+            AssociatedObject = associatedObject;
             OnAttach();
         }
 

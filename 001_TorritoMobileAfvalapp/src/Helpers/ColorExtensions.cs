@@ -11,15 +11,15 @@ namespace Torrito.Mobile.Afvalapp.Helpers
 		/// </summary>
 		public static Color ChangeColorBrightness (this Color color, float correctionFactor)
 		{
-			var l_Red = (float)color.R * 255f;
-			var l_Green = (float)color.G * 255f;
-			var l_Blue = (float)color.B * 255f;
+			var red = (float)color.R * 255f;
+			var green = (float)color.G * 255f;
+			var blue = (float)color.B * 255f;
 
-			var l_MixedRed = l_Red * correctionFactor;
-			var l_MixedGreen = l_Green * correctionFactor;
-			var l_MixedBlue = l_Blue * correctionFactor;
+			var mixedRed = red * correctionFactor;
+			var mixedGreen = green * correctionFactor;
+			var mixedBlue = blue * correctionFactor;
 
-			return Color.FromRgb((int)l_MixedRed, (int)l_MixedGreen, (int)l_MixedBlue);
+			return Color.FromRgb((int)mixedRed, (int)mixedGreen, (int)mixedBlue);
 		}
 	}
 }

@@ -22,12 +22,12 @@ namespace Torrito.Mobile.Afvalapp.Helpers
         {
             // The address is built from the stored home fields and fixed to the Netherlands; the
             // first geocoder match is taken.
-            var addresses = await GetPositionsForAddressAsync($"{Settings.Street} {Settings.HouseNr}, {Settings.Zipcode} {Settings.City}, The Netherlands");
+            var positions = await GetPositionsForAddressAsync($"{Settings.Street} {Settings.HouseNr}, {Settings.Zipcode} {Settings.City}, The Netherlands");
 
-            if (addresses != null && addresses.Any())
+            if (positions != null && positions.Any())
             {
-                Settings.CurrentLatitude = addresses.ToList()[0].Latitude;
-                Settings.CurrentLongitude = addresses.ToList()[0].Longitude;
+                Settings.CurrentLatitude = positions.ToList()[0].Latitude;
+                Settings.CurrentLongitude = positions.ToList()[0].Longitude;
             }
             else
                 SetToDefaultLocation();
@@ -69,8 +69,8 @@ namespace Torrito.Mobile.Afvalapp.Helpers
         public static void SetToDefaultLocation()
         {
             // Used whenever neither the device position nor the home address gives coordinates.
-            Settings.CurrentLatitude = 50.848857;
-            Settings.CurrentLongitude = 5.995741;
+            Settings.CurrentLatitude = Constants.LatitudeDefault;
+            Settings.CurrentLongitude = Constants.LongitudeDefault;
         }
 
         /// <summary>

@@ -16,10 +16,10 @@ namespace Torrito.Mobile.Afvalapp.Helpers
         /// The callback runs at most once. It does not run when the request result lacks the
         /// permission, so callers must not rely on it always firing.
         /// </summary>
-        public async static Task CheckAndGetPermission(Permission requestedPermissions,
+        public async static Task CheckAndGetPermission(Permission requestedPermission,
             Action<PermissionStatus> permissionCallbackAction)
         {
-            var status = await CrossPermissions.Current.CheckPermissionStatusAsync(requestedPermissions);
+            var status = await CrossPermissions.Current.CheckPermissionStatusAsync(requestedPermission);
             if (status == PermissionStatus.Granted)
             {
                 permissionCallbackAction.Invoke(PermissionStatus.Granted);
@@ -27,12 +27,12 @@ namespace Torrito.Mobile.Afvalapp.Helpers
             else
             {
                 // Only reached when not already granted; this may show the system prompt.
-                var results = await CrossPermissions.Current.RequestPermissionsAsync(new[] { requestedPermissions });
+                var results = await CrossPermissions.Current.RequestPermissionsAsync(new[] { requestedPermission });
 
-                if (results.ContainsKey(requestedPermissions))
+                if (results.ContainsKey(requestedPermission))
                 {
                     PermissionStatus pmStatus;
-                    results.TryGetValue(requestedPermissions, out pmStatus);
+                    results.TryGetValue(requestedPermission, out pmStatus);
                     permissionCallbackAction.Invoke(pmStatus);
                 }
             }

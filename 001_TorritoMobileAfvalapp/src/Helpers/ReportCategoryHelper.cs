@@ -27,7 +27,6 @@ namespace Torrito.Mobile.Afvalapp.Helpers
         /// <returns></returns>
         public async static Task<bool> IsReportingAllowedAsync(bool fetchCategoriesIfReportingAllowed)
         {
-            var api = new NsiApi();
             // an optimistic approach that decreases the response time by *not* trying to fetch content if there is no connection
             if (!CrossConnectivity.Current.IsConnected)
             {
@@ -102,7 +101,7 @@ namespace Torrito.Mobile.Afvalapp.Helpers
                         }
                         return cachedReportCategories;
                     }
-                    bool didRecieveCallback = false; //flag to see when we can return
+                    bool didComplete = false; //flag to see when we can return
                     var fetchedOrCachedCategories = new List<UserReportCategory>();
                     // The subscription may fire twice, first with the cached list and then with
                     // the fresh one. The loop below waits until the cache has completed, so the
@@ -127,8 +126,8 @@ namespace Torrito.Mobile.Afvalapp.Helpers
                                     Settings.AllowReports = false;
                                     App.ReportData = new ReportData();
                                 }
-                            }, () => didRecieveCallback = true); //proceed to use the (possibly) obtained values
-                    while (!didRecieveCallback)
+                            }, () => didComplete = true); //proceed to use the (possibly) obtained values
+                    while (!didComplete)
                     {
                         //wait until we're allowed to exit
                         await Task.Delay(100);

@@ -48,7 +48,7 @@ namespace Torrito.Mobile.Afvalapp.Helpers
         /// Unlike the other address fields, the card number starts non-empty, so code testing for
         /// an empty value will not detect an unset card.
         /// </summary>
-        private static readonly string WasteCardDefault = "MP";
+        private static readonly string WasteCardNrDefault = "MP";
 
         private const string HasAcceptedProclaimerKey = "hasAcceptedProclaimer_key";
         private static readonly bool HasAcceptedProclaimerDefault = false;
@@ -207,7 +207,7 @@ namespace Torrito.Mobile.Afvalapp.Helpers
 
         public static string WasteCardNr
         {
-            get { return AppSettings.GetValueOrDefault(WasteCardNrKey, WasteCardDefault); }
+            get { return AppSettings.GetValueOrDefault(WasteCardNrKey, WasteCardNrDefault); }
             set { AppSettings.AddOrUpdateValue(WasteCardNrKey, value); }
         }
 

@@ -20,8 +20,8 @@ namespace Torrito.Mobile.Afvalapp.Helpers
 			// current UI culture.
 			switch (Device.RuntimePlatform)
 			{
-				case "iOS":
-				case "Android":
+				case Device.iOS:
+				case Device.Android:
 					cultureInfo = DependencyService.Get<ILocalize>().GetCurrentCultureInfo();
 					break;
 			}

@@ -24,17 +24,17 @@ namespace Torrito.Mobile.Afvalapp.Models
 			get
 			{
 				// remove html tags
-				string cTemp = Regex.Replace(this.ContentHtml, "<[^>]*>", String.Empty);
+				string text = Regex.Replace(this.ContentHtml, "<[^>]*>", String.Empty);
 
 				// if temp (raw value) is > 200, cut to 200 chars
-				if (cTemp.Length > 200)
+				if (text.Length > 200)
 				{
-					cTemp = cTemp.Substring(0, 200) + "...";
+					text = text.Substring(0, 200) + "...";
 				}
 
-				cTemp = cTemp.Replace(Environment.NewLine, " ");
+				text = text.Replace(Environment.NewLine, " ");
 				
-				return cTemp;
+				return text;
 			}
 		}
 		public virtual Region Region { get; set; }

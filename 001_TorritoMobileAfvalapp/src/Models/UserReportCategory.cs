@@ -25,7 +25,7 @@ namespace Torrito.Mobile.Afvalapp.Models
 		/// <summary>
 		/// Stays 100 when the JSON omits "remarksFieldsLimit".
 		/// </summary>
-		private int iRemarksFieldLimit = 100;
+		private int iRemarksFieldLimit = Constants.DefaultRemarksFieldLength;
 		private bool iIsSelected;
 		private List<City> iCities;
 
