@@ -46,7 +46,7 @@ namespace Torrito.Mobile.Afvalapp
       // Called on every appearance, so the cached text shows first and a fetch may follow.
       GetAndRefreshData();
 
-      Analytics.TrackEvent("About opened", new System.Collections.Generic.Dictionary<string, string> { { "RegionKey", Helpers.Settings.RegionKey } });
+      Analytics.TrackEvent(LogKeys.AboutOpened, new System.Collections.Generic.Dictionary<string, string> { { "RegionKey", Helpers.Settings.RegionKey } });
     }
     
     /// <summary>

@@ -76,7 +76,7 @@ namespace Torrito.Mobile.Afvalapp
 
 		  if (_initData != null)
 		  {
-			Microsoft.AppCenter.Analytics.Analytics.TrackEvent("Addition opened", new System.Collections.Generic.Dictionary<string, string> { { "AmountOfAdditions", Items.Count.ToString() }, { "Zipcode", _initData.Zipcode.ToString() }, { "HouseNr", _initData.HouseNumber.ToString() }, { "RegionKey", Helpers.Settings.RegionKey } });
+			Microsoft.AppCenter.Analytics.Analytics.TrackEvent(LogKeys.AdditionOpened, new System.Collections.Generic.Dictionary<string, string> { { "AmountOfAdditions", Items.Count.ToString() }, { "Zipcode", _initData.Zipcode.ToString() }, { "HouseNr", _initData.HouseNumber.ToString() }, { "RegionKey", Helpers.Settings.RegionKey } });
 		  }
 		}
 

@@ -339,7 +339,7 @@ namespace Torrito.Mobile.Afvalapp
             SetWasteCalendarTypes();
             // Subscribed on every appearance and removed on disappearing; the handler is only
             // active while the page is shown.
-            MessagingService.Current.Subscribe("PushSettingsChanged", async x => { await SetVisibility(); });
+            MessagingService.Current.Subscribe(MessageKeys.PushSettingsChanged, async x => { await SetVisibility(); });
             // Not awaited, so the hibernation warning may appear after the rest of the page has
             // finished loading.
             CheckAppHibernationState();
@@ -351,7 +351,7 @@ namespace Torrito.Mobile.Afvalapp
         /// </summary>
         protected override void ViewIsDisappearing(object sender, EventArgs e)
         {
-            MessagingService.Current.Unsubscribe("PushSettingsChanged");
+            MessagingService.Current.Unsubscribe(MessageKeys.PushSettingsChanged);
         }
 
         private async Task Save()
@@ -387,7 +387,7 @@ namespace Torrito.Mobile.Afvalapp
                     // Navigation to the main page happens only after this call succeeds; any
                     // exception ends in the generic could-not-save alert.
                     await notificationsApi.SaveAlarm(alarm);
-                    Analytics.TrackEvent("Alarm saved", new Dictionary<string, string>
+                    Analytics.TrackEvent(LogKeys.AlarmSaved, new Dictionary<string, string>
                     {
                         {"AlertHour", Settings.AlarmHour.ToString()},
                         {"DayType", Settings.AlarmDayType.ToString()},

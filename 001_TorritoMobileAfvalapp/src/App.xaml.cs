@@ -178,7 +178,7 @@ namespace Torrito.Mobile.Afvalapp
                 // ALlowCalendar is set, based on the RegionInformation endpoint
                 Settings.AllowCalendar = region.UsesCalendar;
 
-                MessagingService.Current.SendMessage("RegionInformationChanged");
+                MessagingService.Current.SendMessage(MessageKeys.RegionInformationChanged);
             }
         }
 
@@ -239,7 +239,7 @@ namespace Torrito.Mobile.Afvalapp
             if (!string.IsNullOrEmpty(Settings.RegionKey))
             {
                 // Only a known region is tracked. Without a RegionKey, no start event is sent.
-                Analytics.TrackEvent("App started", new Dictionary<string, string> { { "RegionKey", Settings.RegionKey } });
+                Analytics.TrackEvent(LogKeys.AppStarted, new Dictionary<string, string> { { "RegionKey", Settings.RegionKey } });
             }
 
             // Migrate alarm settings to server
@@ -316,7 +316,7 @@ namespace Torrito.Mobile.Afvalapp
                 });
 
                 // And refresh!
-                MessagingService.Current.SendMessage("ForceReloadItems");
+                MessagingService.Current.SendMessage(MessageKeys.ForceReloadItems);
                 // The new language is stored only after the invalidation, so the next resume does
                 // not clear the caches again.
                 Settings.CurrentLanguage = Language;
@@ -327,7 +327,7 @@ namespace Torrito.Mobile.Afvalapp
                 await AlertIfNSISynchronizing();
             });
 
-            MessagingService.Current.SendMessage("PushSettingsChanged");
+            MessagingService.Current.SendMessage(MessageKeys.PushSettingsChanged);
         }
 
         protected override void OnSleep()
@@ -346,7 +346,7 @@ namespace Torrito.Mobile.Afvalapp
             if (previousValue != e.IsConnected)
             {
                 // Backed up for the menu listing (WifFi on/off)
-                MessagingService.Current.SendMessage("ConnectivityChanged");
+                MessagingService.Current.SendMessage(MessageKeys.ConnectivityChanged);
             }
 
             // The alert appears only when going from online to offline, not on every offline
@@ -362,7 +362,7 @@ namespace Torrito.Mobile.Afvalapp
                 await Acr.UserDialogs.UserDialogs.Instance.AlertAsync(AppResources.OfflineMessage, AppResources.ConnectionLost, "OK");
 
                 // Track that the menu is online/offline
-                Analytics.TrackEvent("Connection dropped", new Dictionary<string, string> { { "RegionKey", Settings.RegionKey } });
+                Analytics.TrackEvent(LogKeys.ConnectionDropped, new Dictionary<string, string> { { "RegionKey", Settings.RegionKey } });
             }
         }
 

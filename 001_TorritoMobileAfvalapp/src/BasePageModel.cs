@@ -75,7 +75,7 @@ namespace Torrito.Mobile.Afvalapp
             base.Init(initData);
             // Subscribing by name means that each page's Init adds its own handler, and every one
             // of them sets its own ForceReload.
-            MessagingService.Current.Subscribe("ForceReloadItems", c =>
+            MessagingService.Current.Subscribe(MessageKeys.ForceReloadItems, c =>
             {
                 ForceReload = true;
             });
@@ -84,7 +84,7 @@ namespace Torrito.Mobile.Afvalapp
         protected override void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
-            MessagingService.Current.Subscribe("ConnectivityChanged", c =>
+            MessagingService.Current.Subscribe(MessageKeys.ConnectivityChanged, c =>
             {
                 IsConnected = CrossConnectivity.Current.IsConnected;
                 // The Task returned by SetVisibility is not awaited, so exceptions from overrides
@@ -98,7 +98,7 @@ namespace Torrito.Mobile.Afvalapp
             base.ViewIsDisappearing(sender, e);
             // Unsubscribe by name only, so when a page disappears the ConnectivityChanged handlers
             // of other page models may be removed as well.
-            MessagingService.Current.Unsubscribe("ConnectivityChanged");
+            MessagingService.Current.Unsubscribe(MessageKeys.ConnectivityChanged);
         }
 
         public virtual Task SetVisibility() { return Task.FromResult(0); }

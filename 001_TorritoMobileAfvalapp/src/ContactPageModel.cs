@@ -43,7 +43,7 @@ namespace Torrito.Mobile.Afvalapp
         {
             base.ViewIsAppearing(sender, e);
             GetAndRefreshData();
-            Analytics.TrackEvent("Contact opened", new Dictionary<string, string>
+            Analytics.TrackEvent(LogKeys.ContactOpened, new Dictionary<string, string>
             {
                 {"RegionKey", Settings.RegionKey},
             });

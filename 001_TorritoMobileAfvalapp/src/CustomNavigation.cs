@@ -14,8 +14,8 @@ namespace Torrito.Mobile.Afvalapp
         {
             // Only the newest main page answers the menu; an earlier one would switch its own,
             // no longer shown, pages.
-            MessagingService.Current.Unsubscribe("NavigationTriggered");
-            MessagingService.Current.Subscribe<string>("NavigationTriggered", (service, key) =>
+            MessagingService.Current.Unsubscribe(MessageKeys.NavigationTriggered);
+            MessagingService.Current.Subscribe<string>(MessageKeys.NavigationTriggered, (service, key) =>
             {
                 if (Pages.TryGetValue(key, out var page))
                 {

@@ -13,7 +13,7 @@ namespace Torrito.Mobile.Afvalapp
 
             // The list sits in a scroll view, so it gets the height of its rows whenever the
             // page model reloads them.
-            MessagingService.Current.Subscribe<DashboardPageModel>("WasteCalendarReloaded", (service, pageModel) =>
+            MessagingService.Current.Subscribe<DashboardPageModel>(MessageKeys.WasteCalendarReloaded, (service, pageModel) =>
             {
                 if (pageModel == BindingContext)
                     CalendarList.HeightRequest = pageModel.CalendarItems.Count * pageModel.RowHeightWasteCalendarList;

@@ -322,7 +322,7 @@ namespace Torrito.Mobile.Afvalapp
 			HasCalendarData = false;
 			CalendarItems = new ObservableRangeCollection<WasteCalendar>();
 
-			MessagingService.Current.Subscribe("AllowReportingChanged", _ =>
+			MessagingService.Current.Subscribe(MessageKeys.AllowReportingChanged, _ =>
 			{
 				ShowReports = Helpers.Settings.AllowReports;
 
@@ -338,7 +338,7 @@ namespace Torrito.Mobile.Afvalapp
 				}
 			});
 
-			MessagingService.Current.Subscribe("RegionInformationChanged", _ =>
+			MessagingService.Current.Subscribe(MessageKeys.RegionInformationChanged, _ =>
 			{
 				// When the calendar is disabled, the data is not fetched and the section is marked
 				// empty.
@@ -383,7 +383,7 @@ namespace Torrito.Mobile.Afvalapp
 			if (!didSubscribePersonalInformation)
 			{
 				didSubscribePersonalInformation = true;
-				MessagingService.Current.Subscribe("PersonalInformationChanged", _ =>
+				MessagingService.Current.Subscribe(MessageKeys.PersonalInformationChanged, _ =>
 				{
 					Task.Factory.StartNew(() =>
 					{
@@ -645,7 +645,7 @@ namespace Torrito.Mobile.Afvalapp
 
 				// Other screens listen for this message to refresh after the dashboard calendar
 				// changes.
-				MessagingService.Current.SendMessage("WasteCalendarReloaded", this);
+				MessagingService.Current.SendMessage(MessageKeys.WasteCalendarReloaded, this);
 			});
 		}
 

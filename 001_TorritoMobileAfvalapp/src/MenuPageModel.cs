@@ -85,14 +85,14 @@ namespace Torrito.Mobile.Afvalapp
 
             // Address changes only touch the two header strings, so the menu list is left as it
             // is.
-            MessagingService.Current.Subscribe("PersonalInformationChanged", (service) =>
+            MessagingService.Current.Subscribe(MessageKeys.PersonalInformationChanged, (service) =>
             {
                 SetPersonalInfo();
             });
 
             // Region changes rebuild the whole menu, since which items appear depends on the
             // region's flags.
-            MessagingService.Current.Subscribe("RegionInformationChanged", async (service) =>
+            MessagingService.Current.Subscribe(MessageKeys.RegionInformationChanged, async (service) =>
             {
                 await SetRegionInfo();
             });
@@ -214,8 +214,8 @@ namespace Torrito.Mobile.Afvalapp
         /// </summary>
         private void NavigateToPageModel()
         {
-            Analytics.TrackEvent("Menu navigated", new Dictionary<string, string> {{"PageNavigatedTo", SelectedItem.Value}, {"RegionKey", Settings.RegionKey}});
-            MessagingService.Current.SendMessage("NavigationTriggered", SelectedItem.Value);
+            Analytics.TrackEvent(LogKeys.MenuNavigated, new Dictionary<string, string> {{"PageNavigatedTo", SelectedItem.Value}, {"RegionKey", Settings.RegionKey}});
+            MessagingService.Current.SendMessage(MessageKeys.NavigationTriggered, SelectedItem.Value);
         }
     }
 }

@@ -18,7 +18,7 @@ namespace Torrito.Mobile.Afvalapp
         public const string ReportPositionAcquired = "ReportPositionAcquired"; //to be used in user report
         public const string ReportMapPinTapped = "ReportMapPinTapped"; //to be used in user report
         public const string WasteDisposalsUpdated = "WasteDisposalsUpdated"; //to be used in calendar detail page
-        public const string WasteCalendarItemFound = "WasteCalenderItemFound"; //for notifying caller page
+        public const string WasteCalendarItemFound = "WasteCalendarItemFound"; //for notifying caller page
         public const string PersonalInformationChanged = "PersonalInformationChanged"; // when a changed address is used
         public const string WasteCalendarReloaded = "WasteCalendarReloaded";  // when a changed address is used
         public const string StoreLocationUpdated = "StoreLocationUpdated";  // when changes to the store location are made

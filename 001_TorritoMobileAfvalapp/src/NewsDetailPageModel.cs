@@ -39,7 +39,7 @@ namespace Torrito.Mobile.Afvalapp
             var newsDetail = initData as News;
 
 
-            Analytics.TrackEvent("News details opened", new System.Collections.Generic.Dictionary<string, string> {{"Title", newsDetail.Title}, {"RegionKey", Settings.RegionKey}});
+            Analytics.TrackEvent(LogKeys.NewsDetailOpened, new System.Collections.Generic.Dictionary<string, string> {{"Title", newsDetail.Title}, {"RegionKey", Settings.RegionKey}});
             Content = CreateHtmlSource($"<p>{ParseDate(newsDetail.StartDate)}</p><h2 style=\"margin-top:-10px\">{newsDetail.Title}</h2>{newsDetail.ContentHtml}", "padding: 15px;");
         }
 

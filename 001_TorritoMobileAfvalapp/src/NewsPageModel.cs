@@ -105,7 +105,7 @@ namespace Torrito.Mobile.Afvalapp
                     if (trackOpened)
                     {
                         trackOpened = false;
-                        Analytics.TrackEvent("News opened", new System.Collections.Generic.Dictionary<string, string> {{"AmountOfItems", Items.Count().ToString()}, {"RegionKey", Settings.RegionKey}});
+                        Analytics.TrackEvent(LogKeys.NewsOpened, new System.Collections.Generic.Dictionary<string, string> {{"AmountOfItems", Items.Count().ToString()}, {"RegionKey", Settings.RegionKey}});
                     }
                 });
             },

@@ -44,14 +44,14 @@ namespace Torrito.Mobile.Afvalapp
             };
             // Unsubscribing first keeps a new page instance from stacking a second handler on the
             // shared static token, which would run each message twice.
-            MessagingCenter.Unsubscribe<ParkDetailPageModel, ParkTextType>(_subToken, "ParkDetailTabChanged");
-            MessagingCenter.Unsubscribe<ParkDetailPageModel>(_subToken, "ParkLocationUpdated");
-            MessagingCenter.Subscribe<ParkDetailPageModel, ParkTextType>(_subToken, "ParkDetailTabChanged", (sender, arg) =>
+            MessagingCenter.Unsubscribe<ParkDetailPageModel, ParkTextType>(_subToken, MessageKeys.ParkDetailTabChanged);
+            MessagingCenter.Unsubscribe<ParkDetailPageModel>(_subToken, MessageKeys.ParkLocationUpdated);
+            MessagingCenter.Subscribe<ParkDetailPageModel, ParkTextType>(_subToken, MessageKeys.ParkDetailTabChanged, (sender, arg) =>
             {
                 parkMap.IsVisible = arg == ParkTextType.Map;
                 webView.IsVisible = arg != ParkTextType.Map;
             });
-            MessagingCenter.Subscribe<ParkDetailPageModel>(_subToken, "ParkLocationUpdated", (sender) =>
+            MessagingCenter.Subscribe<ParkDetailPageModel>(_subToken, MessageKeys.ParkLocationUpdated, (sender) =>
             {
                 // Map updates touch UI, so they are marshalled to the main thread.
                 Device.BeginInvokeOnMainThread(() =>

@@ -100,7 +100,7 @@ namespace Torrito.Mobile.Afvalapp
             Content = CreateHtmlSource(Park.GeneralTextHtml, "padding: 15px;");
             Title = Park.Title;
 
-            Analytics.TrackEvent("Park details opened", new System.Collections.Generic.Dictionary<string, string> {{"Title", Park.Title}, {"RegionKey", Settings.RegionKey}});
+            Analytics.TrackEvent(LogKeys.ParkDetailOpened, new System.Collections.Generic.Dictionary<string, string> {{"Title", Park.Title}, {"RegionKey", Settings.RegionKey}});
 
             // Permission check runs in the background so page opening is not blocked by the
             // prompt.
@@ -125,7 +125,7 @@ namespace Torrito.Mobile.Afvalapp
                     Content = CreateHtmlSource(Park.TariffTextHtml, "padding: 15px;");
                     break;
             }
-            MessagingCenter.Send(this, "ParkDetailTabChanged", ParkTextType);
+            MessagingCenter.Send(this, MessageKeys.ParkDetailTabChanged, ParkTextType);
         }
 
         private async Task CheckLocationPermission()
@@ -138,7 +138,7 @@ namespace Torrito.Mobile.Afvalapp
                 {
                     HasLocationPermission = status == PermissionStatus.Granted;
                     // Listeners redraw the map whenever the permission outcome is known.
-                    MessagingCenter.Send(this, "ParkLocationUpdated");
+                    MessagingCenter.Send(this, MessageKeys.ParkLocationUpdated);
                 });
             }
             catch (Exception)
@@ -146,7 +146,7 @@ namespace Torrito.Mobile.Afvalapp
                 // On failure a default location is used and listeners are still notified, so the
                 // view is not left waiting.
                 LocationHelper.SetToDefaultLocation();
-                MessagingCenter.Send(this, "ParkLocationUpdated");
+                MessagingCenter.Send(this, MessageKeys.ParkLocationUpdated);
             }
         }
     }

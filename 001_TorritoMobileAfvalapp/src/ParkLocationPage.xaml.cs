@@ -14,7 +14,7 @@ namespace Torrito.Mobile.Afvalapp
 		{
 			InitializeComponent();
 
-			MessagingCenter.Subscribe<ParkLocationPageModel>(this, "ParkLocationUpdated", (sender) =>
+			MessagingCenter.Subscribe<ParkLocationPageModel>(this, MessageKeys.ParkLocationUpdated, (sender) =>
 			{
 				
 				// MessagingCenter may invoke this off the UI thread, so map changes are marshalled

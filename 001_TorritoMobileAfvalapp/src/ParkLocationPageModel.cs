@@ -35,9 +35,9 @@ namespace Torrito.Mobile.Afvalapp
             }
 
             Park = initData as Park;
-            Analytics.TrackEvent("Park location opened", new System.Collections.Generic.Dictionary<string, string> {{"Title", Park.Title}, {"RegionKey", Settings.RegionKey}});
+            Analytics.TrackEvent(LogKeys.ParkLocationOpened, new System.Collections.Generic.Dictionary<string, string> {{"Title", Park.Title}, {"RegionKey", Settings.RegionKey}});
             // Tells the view to place the map on this park.
-            MessagingCenter.Send(this, "ParkLocationUpdated");
+            MessagingCenter.Send(this, MessageKeys.ParkLocationUpdated);
         }
     }
 }

@@ -100,7 +100,7 @@ namespace Torrito.Mobile.Afvalapp
                     if (trackOpened)
                     {
                         trackOpened = false;
-                        Analytics.TrackEvent("Parks opened", new System.Collections.Generic.Dictionary<string, string> {{"AmountOfItems", Items.Count().ToString()}, {"RegionKey", Settings.RegionKey}});
+                        Analytics.TrackEvent(LogKeys.ParksOpened, new System.Collections.Generic.Dictionary<string, string> {{"AmountOfItems", Items.Count().ToString()}, {"RegionKey", Settings.RegionKey}});
                     }
                 });
             },

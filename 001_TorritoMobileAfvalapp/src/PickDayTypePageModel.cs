@@ -64,7 +64,7 @@ namespace Torrito.Mobile.Afvalapp
 
                 _selectedItem = value;
                 RaisePropertyChanged(nameof(SelectedItem));
-                Analytics.TrackEvent("Day type picked", new Dictionary<string, string>() {
+                Analytics.TrackEvent(LogKeys.DayTypePicked, new Dictionary<string, string>() {
                    { "DayType", _selectedItem.Type.ToString() },
                    { "RegionKey", Settings.RegionKey }
                });

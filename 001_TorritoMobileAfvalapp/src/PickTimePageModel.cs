@@ -61,7 +61,7 @@ namespace Torrito.Mobile.Afvalapp
 
                 _selectedItem = value;
                 RaisePropertyChanged(nameof(SelectedItem));
-                Analytics.TrackEvent("Time picked", new Dictionary<string, string>() {
+                Analytics.TrackEvent(LogKeys.TimePicked, new Dictionary<string, string>() {
                    { "Time", _selectedItem.Value.ToString() },
                    { "RegionKey", Settings.RegionKey }
                });

@@ -84,7 +84,7 @@ namespace Torrito.Mobile.Afvalapp
             base.ViewIsDisappearing(sender, e);
             // Records the enabled titles as a comma-separated list, e.g. "Bio, Paper", once the
             // user leaves the page.
-            Analytics.TrackEvent("Waste types picked", new Dictionary<string, string>() {
+            Analytics.TrackEvent(LogKeys.WasteTypePicked, new Dictionary<string, string>() {
 				{ "WasteTypes", string.Join(", ", Items.Where(x => x.IsEnabled).Select(x => x.Title)) },
 				{ "RegionKey", Settings.RegionKey }
 			});

@@ -30,7 +30,7 @@ namespace Torrito.Mobile.Afvalapp
         protected override void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
-            Analytics.TrackEvent("Proclaimer opened", new Dictionary<string, string>() {
+            Analytics.TrackEvent(LogKeys.ProclaimerOpened, new Dictionary<string, string>() {
 				{ "RegionKey", Settings.RegionKey }
 			});
         }

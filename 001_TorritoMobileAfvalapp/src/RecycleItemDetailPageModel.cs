@@ -96,7 +96,7 @@ namespace Torrito.Mobile.Afvalapp
         {
             base.ViewIsAppearing(sender, e);
             GetAndRefreshData();
-            Analytics.TrackEvent("Recycle item detail opened", new Dictionary<string, string>() {
+            Analytics.TrackEvent(LogKeys.RecycleItemDetailOpened, new Dictionary<string, string>() {
 				{ "RegionKey", Settings.RegionKey }
 			});
         }

@@ -69,7 +69,7 @@ namespace Torrito.Mobile.Afvalapp
                 categories = new ObservableCollection<UserReportCategory>(reportsData);
             }
 
-            Analytics.TrackEvent("Report category opened",
+            Analytics.TrackEvent(LogKeys.ReportCategoryOpened,
                           new Dictionary<string, string> { { "AmountOfItems", categories.Count.ToString() },
                                                            { "RegionKey", Torrito.Mobile.Afvalapp.Helpers.Settings.RegionKey }});
         }

@@ -43,9 +43,9 @@ namespace Torrito.Mobile.Afvalapp
         {
             // Unsubscribing first keeps only one handler per page instance; each construction
             // replaces the previous subscription rather than stacking them.
-            MessagingService.Current.Unsubscribe("ReportCancelled");
+            MessagingService.Current.Unsubscribe(MessageKeys.ReportCancelled);
 
-            MessagingService.Current.Subscribe("ReportCancelled", (messageService) =>
+            MessagingService.Current.Subscribe(MessageKeys.ReportCancelled, (messageService) =>
             {
                 // Any cancelled report unwinds the whole category flow back to the root page.
                 CoreMethods.PopToRoot(true);
@@ -67,7 +67,7 @@ namespace Torrito.Mobile.Afvalapp
                     amountOfCities = category.Cities.Count;
                 }
 
-                Analytics.TrackEvent("Report city opened",
+                Analytics.TrackEvent(LogKeys.ReportCityOpened,
                           new Dictionary<string, string> { { "AmountOfItems", amountOfCities.ToString() }, { "RegionKey", Torrito.Mobile.Afvalapp.Helpers.Settings.RegionKey } });
             }
         }

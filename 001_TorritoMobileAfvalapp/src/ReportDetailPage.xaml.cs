@@ -20,8 +20,8 @@ namespace Torrito.Mobile.Afvalapp
 
             // Perhaps I should do this via mvvm, but fine. Unsubscribing first on the shared static
             // token releases the previous page instead of stacking its handler.
-            MessagingCenter.Unsubscribe<ReportDetailPageModel>(subToken, "ReportDetailLocationSet");
-            MessagingCenter.Subscribe<ReportDetailPageModel>(subToken, "ReportDetailLocationSet", (sender) =>
+            MessagingCenter.Unsubscribe<ReportDetailPageModel>(subToken, MessageKeys.ReportDetailLocationSet);
+            MessagingCenter.Subscribe<ReportDetailPageModel>(subToken, MessageKeys.ReportDetailLocationSet, (sender) =>
             {
 
                 // The message may arrive off the UI thread, and MapStackLayout may only be changed

@@ -28,7 +28,7 @@ namespace Torrito.Mobile.Afvalapp
 
 			if(report != null)
 			{
-                Analytics.TrackEvent("Report detail opened",
+                Analytics.TrackEvent(LogKeys.ReportDetailOpened,
                           new Dictionary<string, string> { { "Report", report.Id.ToString() }, { "RegionKey", Torrito.Mobile.Afvalapp.Helpers.Settings.RegionKey } });
             }
 
@@ -36,7 +36,7 @@ namespace Torrito.Mobile.Afvalapp
             {
                 // The view listens for this message to centre the map; it is sent only when the
                 // report carries a location.
-                MessagingCenter.Send(this, "ReportDetailLocationSet");
+                MessagingCenter.Send(this, MessageKeys.ReportDetailLocationSet);
             }
         }
 

@@ -24,8 +24,8 @@ namespace Torrito.Mobile.Afvalapp
             // Unsubscribe first so that a second instance of this page does not stack another
             // handler on the shared static token. The token is static, so the newest page's
             // handler replaces any earlier one.
-            MessagingCenter.Unsubscribe<ReportLocationPageModel>(_subToken, "ReportPositionAcquired");
-            MessagingCenter.Subscribe<ReportLocationPageModel>(_subToken, "ReportPositionAcquired", sender =>
+            MessagingCenter.Unsubscribe<ReportLocationPageModel>(_subToken, MessageKeys.ReportPositionAcquired);
+            MessagingCenter.Subscribe<ReportLocationPageModel>(_subToken, MessageKeys.ReportPositionAcquired, sender =>
             {
 				// Messages may arrive off the UI thread, and map calls must run on the main
 				// thread.
@@ -35,8 +35,8 @@ namespace Torrito.Mobile.Afvalapp
 				});
             });
             
-            MessagingCenter.Unsubscribe<ReportLocationPageModel>(_subToken, "WasteDisposalsUpdated");
-            MessagingCenter.Subscribe<ReportLocationPageModel>(_subToken, "WasteDisposalsUpdated", sender =>
+            MessagingCenter.Unsubscribe<ReportLocationPageModel>(_subToken, MessageKeys.WasteDisposalsUpdated);
+            MessagingCenter.Subscribe<ReportLocationPageModel>(_subToken, MessageKeys.WasteDisposalsUpdated, sender =>
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {

@@ -164,7 +164,7 @@ namespace Torrito.Mobile.Afvalapp
                 return new Command(async (arg) =>
                 {
                     await LocationHelper.SetToHomeAddress();
-                    MessagingCenter.Send(this, "ReportPositionAcquired");
+                    MessagingCenter.Send(this, MessageKeys.ReportPositionAcquired);
                 });
             }
         }
@@ -186,12 +186,12 @@ namespace Torrito.Mobile.Afvalapp
 
             // A change in personal information forces the next appearance to run the location
             // lookup again, since the home address may be different.
-            MessagingService.Current.Subscribe("PersonalInformationChanged", (messageService) =>
+            MessagingService.Current.Subscribe(MessageKeys.PersonalInformationChanged, (messageService) =>
             {
                 pageInitialized = false;
             });
 
-            MessagingService.Current.Subscribe<WasteDisposalPin>("ReportMapPinTapped", async (messageService, pin) =>
+            MessagingService.Current.Subscribe<WasteDisposalPin>(MessageKeys.ReportMapPinTapped, async (messageService, pin) =>
             {
                 // The pin is stored before the custom location is reset; the reset leaves the pin
                 // alone because 0,0 fails the positive-coordinate check.
@@ -255,14 +255,14 @@ namespace Torrito.Mobile.Afvalapp
                                                             }
                                                             finally
                                                             {
-                                                                MessagingCenter.Send(this, "ReportPositionAcquired");
+                                                                MessagingCenter.Send(this, MessageKeys.ReportPositionAcquired);
                                                             }
                                                         }
                                                         else
                                                         {
                                                             await LocationHelper.SetToHomeAddress();
 
-                                                            MessagingCenter.Send(this, "ReportPositionAcquired");
+                                                            MessagingCenter.Send(this, MessageKeys.ReportPositionAcquired);
                                                         }
                                                     });
             }
@@ -272,7 +272,7 @@ namespace Torrito.Mobile.Afvalapp
                 // is still notified.
                 LocationHelper.SetToDefaultLocation();
 
-                MessagingCenter.Send(this, "ReportPositionAcquired");
+                MessagingCenter.Send(this, MessageKeys.ReportPositionAcquired);
             }
         }
 
@@ -312,13 +312,13 @@ namespace Torrito.Mobile.Afvalapp
                     {
                         Items.ReplaceRange(wasteDisposals);
 
-                        MessagingCenter.Send(this, "WasteDisposalsUpdated");
+                        MessagingCenter.Send(this, MessageKeys.WasteDisposalsUpdated);
 
                         IsLoading = false;
 
                         HasData = Items.Count > 0;
                     });
-                }, ex => Device.BeginInvokeOnMainThread(() => { MessagingCenter.Send(this, "WasteDisposalsUpdated"); IsLoading = false; HasData = Items.Count > 0; }));
+                }, ex => Device.BeginInvokeOnMainThread(() => { MessagingCenter.Send(this, MessageKeys.WasteDisposalsUpdated); IsLoading = false; HasData = Items.Count > 0; }));
         }
 
         async Task<List<WasteDisposal>> GetRemoteWasteDisposalsAsync()
@@ -569,7 +569,7 @@ namespace Torrito.Mobile.Afvalapp
             // cancellation.
             if (!_dontCancelLocation)
             {
-                MessagingService.Current.SendMessage("LocationCancelled");
+                MessagingService.Current.SendMessage(MessageKeys.LocationCancelled);
             }
 
             // Reset so the next time the page disappears it is again treated as a cancel unless a

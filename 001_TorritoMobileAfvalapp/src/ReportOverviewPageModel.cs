@@ -56,7 +56,7 @@ namespace Torrito.Mobile.Afvalapp
 
             // Only re-reads the current CreateUserReportEnabled value for the bindings. The flag
             // itself is set by CheckValidityAsync.
-            MessagingService.Current.Subscribe("AllowReportingChanged", (arg) =>
+            MessagingService.Current.Subscribe(MessageKeys.AllowReportingChanged, (arg) =>
             {
                 RaisePropertyChanged(nameof(CreateUserReportEnabled));
             });
@@ -532,7 +532,7 @@ namespace Torrito.Mobile.Afvalapp
             // earlier list.
             NumberOfReports = SortedReports == null ? 0 : SortedReports.Count;
 
-            Analytics.TrackEvent("Report overview opened",
+            Analytics.TrackEvent(LogKeys.ReportOverviewOpened,
                 new System.Collections.Generic.Dictionary<string, string>
                     {{ "AmountOfItems", NumberOfReports.ToString() }
                    , {"RegionKey", Settings.RegionKey}});

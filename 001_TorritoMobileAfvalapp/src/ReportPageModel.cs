@@ -83,7 +83,7 @@ namespace Torrito.Mobile.Afvalapp
                 return;
             }
 
-            Analytics.TrackEvent("Report create opened", new System.Collections.Generic.Dictionary<string, string>
+            Analytics.TrackEvent(LogKeys.ReportCreateOpened, new System.Collections.Generic.Dictionary<string, string>
             {
                 { "CategoryName", _selectedCategory.CategoryName },
                 { "RegionKey", Settings.RegionKey }
@@ -106,8 +106,8 @@ namespace Torrito.Mobile.Afvalapp
         {
             // Unsubscribing first keeps only this form's handler, so earlier forms are released. When
             // the location page is cancelled, the current location is dropped rather than kept.
-            MessagingService.Current.Unsubscribe("LocationCancelled");
-            MessagingService.Current.Subscribe("LocationCancelled", (x) =>
+            MessagingService.Current.Unsubscribe(MessageKeys.LocationCancelled);
+            MessagingService.Current.Subscribe(MessageKeys.LocationCancelled, (x) =>
             {
                 _selectedLocation = null;
                 this.RaisePropertyChanged("LocationValue");
@@ -281,7 +281,7 @@ namespace Torrito.Mobile.Afvalapp
 
             await CoreMethods.PushPageModel<ReportLocationPageModel>(true);
 
-            Analytics.TrackEvent("Report location opened", new System.Collections.Generic.Dictionary<string, string>
+            Analytics.TrackEvent(LogKeys.ReportLocationOpened, new System.Collections.Generic.Dictionary<string, string>
             {
                 { "RegionKey", Settings.RegionKey }
             });
@@ -323,7 +323,7 @@ namespace Torrito.Mobile.Afvalapp
 
             // Tracked after every non-cancel choice. choiceOption stays empty when the sheet
             // returned something other than the two labels.
-            Analytics.TrackEvent("Report photo opened", new System.Collections.Generic.Dictionary<string, string>
+            Analytics.TrackEvent(LogKeys.ReportPhotoOpened, new System.Collections.Generic.Dictionary<string, string>
             {
                 { "CameraOrGallery", choiceOption },
                 { "RegionKey", Settings.RegionKey }
@@ -445,7 +445,7 @@ namespace Torrito.Mobile.Afvalapp
                     // broadcast. This is the same message CancelReport sends, so listeners treat a
                     // sent report and a cancelled one alike.
                     var modalNavigationService = CoreMethods.PopModalNavigationService(true);
-                    MessagingService.Current.SendMessage("ReportCancelled");
+                    MessagingService.Current.SendMessage(MessageKeys.ReportCancelled);
                 }
 
                 _sendingReport = false;
@@ -636,7 +636,7 @@ namespace Torrito.Mobile.Afvalapp
                     // Same reload and close sequence as after a successful send.
                     ReportOverviewPageModel.SkipUpdateDataOnViewAppear = false;
                     var modalNavigationService = CoreMethods.PopModalNavigationService(true);
-                    MessagingService.Current.SendMessage("ReportCancelled");
+                    MessagingService.Current.SendMessage(MessageKeys.ReportCancelled);
                 }
             });
         }

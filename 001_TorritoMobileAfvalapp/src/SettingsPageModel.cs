@@ -348,7 +348,7 @@ namespace Torrito.Mobile.Afvalapp
                     Settings.CityId = CityId;
                     Settings.SubjectCode = SubjectCode;
 
-                    MessagingService.Current.SendMessage("PersonalInformationChanged");
+                    MessagingService.Current.SendMessage(MessageKeys.PersonalInformationChanged);
 
                     // When reporting is not allowed for the saved address, any report in progress
                     // is discarded.
@@ -358,12 +358,12 @@ namespace Torrito.Mobile.Afvalapp
                         Settings.AllowReports = false;
                     }
 
-                    Analytics.TrackEvent("Settings saved", new Dictionary<string, string> { { "WasChanged", (!Settings.StartedWithSettings).ToString() }, { "WasteCardNr", WasteCardNr }, { "Zipcode", Zipcode }, { "HouseNr", HouseNr }, { "RegionKey", RegionKey } });
+                    Analytics.TrackEvent(LogKeys.SettingsSaved, new Dictionary<string, string> { { "WasChanged", (!Settings.StartedWithSettings).ToString() }, { "WasteCardNr", WasteCardNr }, { "Zipcode", Zipcode }, { "HouseNr", HouseNr }, { "RegionKey", RegionKey } });
 
 
                     ClearCache();
 
-                    MessagingService.Current.SendMessage("ForceReloadItems");
+                    MessagingService.Current.SendMessage(MessageKeys.ForceReloadItems);
 
                     // On first-run setup, the main page replaces the settings page. Otherwise the
                     // page is popped and returns whether the region changed.
@@ -440,8 +440,8 @@ namespace Torrito.Mobile.Afvalapp
                         changedRegion = true;
 
                         Settings.AllowCalendar = apiRegion.UsesCalendar;
-                        MessagingService.Current.SendMessage("ForceReloadItems");
-                        MessagingService.Current.SendMessage("RegionInformationChanged");
+                        MessagingService.Current.SendMessage(MessageKeys.ForceReloadItems);
+                        MessagingService.Current.SendMessage(MessageKeys.RegionInformationChanged);
 
                         var pushNotifications = DependencyService.Get<IPushNotifications>();
                         if (pushNotifications != null)
@@ -474,7 +474,7 @@ namespace Torrito.Mobile.Afvalapp
                 {
                     Settings.AllowCalendar = apiRegion.UsesCalendar;
 
-                    MessagingService.Current.SendMessage("RegionInformationChanged");
+                    MessagingService.Current.SendMessage(MessageKeys.RegionInformationChanged);
                 }
             }
 
@@ -578,7 +578,7 @@ namespace Torrito.Mobile.Afvalapp
                     if (brokenRules.Contains(AppResources.InvalidWasteCardCombo)) brokenRuleTrack.Add("IWCC");
                     if (brokenRules.Contains(AppResources.NoAdditionSelected)) brokenRuleTrack.Add("NAS");
 
-                    Analytics.TrackEvent("Settings invalid", new Dictionary<string, string> { { "WasteCardNr", WasteCardNr }, { "Zipcode", Zipcode }, { "HouseNr", HouseNr + HouseNrAddition.Value }, { "BrokenRules", string.Join(",", brokenRuleTrack) }, { "RegionKey", RegionKey } });
+                    Analytics.TrackEvent(LogKeys.SettingsInvalid, new Dictionary<string, string> { { "WasteCardNr", WasteCardNr }, { "Zipcode", Zipcode }, { "HouseNr", HouseNr + HouseNrAddition.Value }, { "BrokenRules", string.Join(",", brokenRuleTrack) }, { "RegionKey", RegionKey } });
                 }
 
                 return (brokenRules.Count == 0, null);

@@ -57,7 +57,7 @@ namespace Torrito.Mobile.Afvalapp
             // touch the screen edge.
             Content = CreateHtmlSource(store.TimesOpenHtml, "padding: 0px 15px;");
             
-            Analytics.TrackEvent("Store details opened", new System.Collections.Generic.Dictionary<string, string>
+            Analytics.TrackEvent(LogKeys.StoreDetailOpened, new System.Collections.Generic.Dictionary<string, string>
             {
                 { "Title", store.Title },
                 { "RegionKey", Settings.RegionKey }

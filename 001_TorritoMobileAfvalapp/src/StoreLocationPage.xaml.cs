@@ -10,7 +10,7 @@ namespace Torrito.Mobile.Afvalapp
         public StoreLocationPage()
         {
             InitializeComponent();
-            MessagingCenter.Subscribe<StoreLocationPageModel>(this, "StoreLocationUpdated", (sender) =>
+            MessagingCenter.Subscribe<StoreLocationPageModel>(this, MessageKeys.StoreLocationUpdated, (sender) =>
             {
                 // Pins and the map region must be changed on the UI thread, and the message may be
                 // sent from any thread, so the whole update is marshalled there.

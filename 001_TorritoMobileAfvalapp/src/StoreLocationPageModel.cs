@@ -28,7 +28,7 @@ namespace Torrito.Mobile.Afvalapp
 
             Store = initData as Store;
             
-            Analytics.TrackEvent("Store location opened", new System.Collections.Generic.Dictionary<string, string>
+            Analytics.TrackEvent(LogKeys.StoreLocationOpened, new System.Collections.Generic.Dictionary<string, string>
             {
                 { "Title", Store.Title },
                 { "RegionKey", Settings.RegionKey }
@@ -36,7 +36,7 @@ namespace Torrito.Mobile.Afvalapp
             
             // This is sent last, after Store is set, so a listener that reads Store sees the new
             // value.
-            MessagingCenter.Send<StoreLocationPageModel>(this, "StoreLocationUpdated");
+            MessagingCenter.Send<StoreLocationPageModel>(this, MessageKeys.StoreLocationUpdated);
         }
     }
 }

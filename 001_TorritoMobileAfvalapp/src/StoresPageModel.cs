@@ -121,7 +121,7 @@ namespace Torrito.Mobile.Afvalapp
                               if (trackOpened)
                               {
                                   trackOpened = false;
-                                  Analytics.TrackEvent("Stores opened", new System.Collections.Generic.Dictionary<string, string>
+                                  Analytics.TrackEvent(LogKeys.StoresOpened, new System.Collections.Generic.Dictionary<string, string>
                                   {
                                       { "AmountOfItems", stores.Count.ToString() },
                                       { "RegionKey", Settings.RegionKey }

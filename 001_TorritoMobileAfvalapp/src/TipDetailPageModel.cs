@@ -55,7 +55,7 @@ namespace Torrito.Mobile.Afvalapp
             // The tip body is HTML, padded by 15px on all sides.
             Content = CreateHtmlSource(tip.ContentHtml, "padding: 15px;");
             
-            Analytics.TrackEvent("Tip details opened", new System.Collections.Generic.Dictionary<string, string>
+            Analytics.TrackEvent(LogKeys.TipDetailOpened, new System.Collections.Generic.Dictionary<string, string>
             {
                 { "Title", tip.Title },
                 { "RegionKey", Settings.RegionKey }

@@ -91,7 +91,7 @@ namespace Torrito.Mobile.Afvalapp
                               if (trackOpened)
                               {
                                   trackOpened = false;
-                                  Analytics.TrackEvent("Tips opened", new Dictionary<string, string>
+                                  Analytics.TrackEvent(LogKeys.TipsOpened, new Dictionary<string, string>
                                   {
                                       { "AmountOfItems", Items.Count().ToString() },
                                       { "RegionKey", Settings.RegionKey }

@@ -13,7 +13,7 @@ namespace Torrito.Mobile.Afvalapp
 
             // The page model reports its items when it appears and after each load; the list then
             // shows the first pickup on or after the selected date.
-            MessagingCenter.Subscribe<WasteCalendarPageModel>(this, "WasteCalenderItemFound", (sender) =>
+            MessagingCenter.Subscribe<WasteCalendarPageModel>(this, MessageKeys.WasteCalendarItemFound, (sender) =>
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {

@@ -53,7 +53,7 @@ namespace Torrito.Mobile.Afvalapp
             GetAndRefreshData();
             // This is sent immediately with the items already present, then sent again after each
             // load. The view is told about items both before and after a refresh.
-            MessagingCenter.Send<WasteCalendarPageModel>(this, "WasteCalenderItemFound");
+            MessagingCenter.Send<WasteCalendarPageModel>(this, MessageKeys.WasteCalendarItemFound);
         }
 
         public void GetAndRefreshData(bool force = false)
@@ -90,13 +90,13 @@ namespace Torrito.Mobile.Afvalapp
                               if (trackOpened)
                               {
                                   trackOpened = false;
-                                  Analytics.TrackEvent("Waste calendar opened", new Dictionary<string, string>
+                                  Analytics.TrackEvent(LogKeys.WasteCalendarOpened, new Dictionary<string, string>
                                   {
                                       { "AmountOfItems", Items.Count().ToString() },
                                       { "RegionKey", Settings.RegionKey }
                                   });
                               }
-                              MessagingCenter.Send<WasteCalendarPageModel>(this, "WasteCalenderItemFound");
+                              MessagingCenter.Send<WasteCalendarPageModel>(this, MessageKeys.WasteCalendarItemFound);
                           });
                       }, ex => Device.BeginInvokeOnMainThread(() => { IsLoading = false; HasData = Items.Count > 0; }));
         }

@@ -53,7 +53,7 @@ namespace Torrito.Mobile.Afvalapp
             // The house number addition is added, after a space, only when one is set.
             Street = Settings.Street + " " + Settings.HouseNr + (string.IsNullOrEmpty(Settings.HouseNrAddition) ? string.Empty : " " + Settings.HouseNrAddition);
             await CheckValidityAsync();
-            Analytics.TrackEvent("Waste card opened", new System.Collections.Generic.Dictionary<string, string>
+            Analytics.TrackEvent(LogKeys.WasteCardOpened, new System.Collections.Generic.Dictionary<string, string>
             {
                 { "RegionKey", Settings.RegionKey }
             });

@@ -129,7 +129,7 @@ namespace Torrito.Mobile.Afvalapp
                     if (trackOpened)
                     {
                         trackOpened = false;
-                        Analytics.TrackEvent("Waste collection details opened", new Dictionary<string, string>
+                        Analytics.TrackEvent(LogKeys.WasteCollectionDetailOpened, new Dictionary<string, string>
                         {
                             { "AmountOfItems", Items.Count().ToString() },
                             { "ShowParks", OnlyParks.ToString() },

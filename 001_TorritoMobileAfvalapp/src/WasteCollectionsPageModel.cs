@@ -91,7 +91,7 @@ namespace Torrito.Mobile.Afvalapp
                 HasValidWasteCardNr = false;            
             }
 
-            Analytics.TrackEvent("Waste collection opened", new Dictionary<string, string> {{ "RegionKey", Settings.RegionKey }});
+            Analytics.TrackEvent(LogKeys.WasteCollectionOpened, new Dictionary<string, string> {{ "RegionKey", Settings.RegionKey }});
         }
 
         async Task OpenWasteCollectionDetails(object wasteCollectionItem)

@@ -59,7 +59,7 @@ namespace Torrito.Mobile.Afvalapp
         {
             base.ViewIsAppearing(sender, e);
 
-            Analytics.TrackEvent("Waste disposal legend opened", new Dictionary<string, string> {{ "RegionKey", Settings.RegionKey }});
+            Analytics.TrackEvent(LogKeys.WasteDisposalLegendOpened, new Dictionary<string, string> {{ "RegionKey", Settings.RegionKey }});
         }
     }
 }

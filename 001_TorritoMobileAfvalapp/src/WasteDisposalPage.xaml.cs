@@ -22,7 +22,7 @@ namespace Torrito.Mobile.Afvalapp
         {
             InitializeComponent();
 
-            MessagingCenter.Subscribe<WasteDisposalPageModel>(this, "WasteDisposalsPositionAcquired", (sender) =>
+            MessagingCenter.Subscribe<WasteDisposalPageModel>(this, MessageKeys.WasteDisposalsPositionAcquired, (sender) =>
             {
                 // The message can arrive off the UI thread, and map changes must run on the main
                 // thread.
@@ -32,7 +32,7 @@ namespace Torrito.Mobile.Afvalapp
                 });
             });
 
-            MessagingCenter.Subscribe<WasteDisposalPageModel>(this, "WasteDisposalsUpdated", (sender) =>
+            MessagingCenter.Subscribe<WasteDisposalPageModel>(this, MessageKeys.WasteDisposalsUpdated, (sender) =>
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {

@@ -62,7 +62,7 @@ namespace Torrito.Mobile.Afvalapp
 
             // A change of personal data clears pageInitialized, so the next appearance takes
             // position again and the home fallback uses the new address.
-            FormsToolkit.MessagingService.Current.Subscribe("PersonalInformationChanged", (sender) => 
+            FormsToolkit.MessagingService.Current.Subscribe(MessageKeys.PersonalInformationChanged, (sender) => 
             {
                 pageInitialized = false;
             });
@@ -125,13 +125,13 @@ namespace Torrito.Mobile.Afvalapp
                         }
                         finally 
                         {
-                            MessagingCenter.Send(this, "WasteDisposalsPositionAcquired");
+                            MessagingCenter.Send(this, MessageKeys.WasteDisposalsPositionAcquired);
                         }
                     }
                     else 
                     {
                         await LocationHelper.SetToHomeAddress();
-                        MessagingCenter.Send(this, "WasteDisposalsPositionAcquired");
+                        MessagingCenter.Send(this, MessageKeys.WasteDisposalsPositionAcquired);
                     }
                 });
             } 
@@ -164,14 +164,14 @@ namespace Torrito.Mobile.Afvalapp
 
                     // The map listens for this to redraw its pins after each delivery, cached or
                     // fetched.
-                    MessagingCenter.Send(this, "WasteDisposalsUpdated");
+                    MessagingCenter.Send(this, MessageKeys.WasteDisposalsUpdated);
                     
                     IsLoading = false;
                     HasData = Items.Count > 0;
                     if (trackOpened)
                     {
                         trackOpened = false;
-                        Analytics.TrackEvent("Waste disposal opened", new Dictionary<string, string>
+                        Analytics.TrackEvent(LogKeys.WasteDisposalOpened, new Dictionary<string, string>
                         {
                             { "AmountOfItems", Items.Count().ToString() },
                             { "RegionKey", Settings.RegionKey }

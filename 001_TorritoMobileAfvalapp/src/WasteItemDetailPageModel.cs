@@ -91,7 +91,7 @@ namespace Torrito.Mobile.Afvalapp
             HandInThrough = wasteItem.HandInThrough;
             BecauseItIs = wasteItem.BecauseItIs;
             
-            Analytics.TrackEvent("Waste item details opened", new Dictionary<string, string> 
+            Analytics.TrackEvent(LogKeys.WasteItemDetailOpened, new Dictionary<string, string> 
                 {
                     { "Title", wasteItem.Title },
                     { "RegionKey", Settings.RegionKey }

@@ -144,7 +144,7 @@ namespace Torrito.Mobile.Afvalapp
                         if (trackOpened)
                         {
                             trackOpened = false;
-                            Analytics.TrackEvent("Waste items opened", new Dictionary<string, string> {
+                            Analytics.TrackEvent(LogKeys.WasteItemsOpened, new Dictionary<string, string> {
                                 { "AmountOfItems", Items.Count().ToString() },
                                 { "RegionKey", Settings.RegionKey }
                             });

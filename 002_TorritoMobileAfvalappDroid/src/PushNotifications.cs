@@ -117,7 +117,7 @@ namespace Torrito.Mobile.Afvalapp.Droid
                 // Runs on success, failure and offline alike, so listeners always learn that the
                 // push state may have changed.
                 Settings.IsRegisteringForPush = false;
-                MessagingService.Current.SendMessage("PushSettingsChanged");
+                MessagingService.Current.SendMessage(MessageKeys.PushSettingsChanged);
             }
         }
 

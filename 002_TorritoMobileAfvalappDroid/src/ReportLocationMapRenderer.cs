@@ -108,7 +108,7 @@ namespace Torrito.Mobile.Afvalapp.Droid
             var selectedPin = map.WasteDisposalPins.FirstOrDefault(pin => pin.Position == position);
             if (selectedPin != null)
             {
-                MessagingService.Current.SendMessage("ReportMapPinTapped", selectedPin);
+                MessagingService.Current.SendMessage(MessageKeys.ReportMapPinTapped, selectedPin);
             }
 
             // Leaving the event unhandled lets Google Maps run its default marker behaviour, such

@@ -96,8 +96,8 @@ namespace Torrito.Mobile.Afvalapp.Helpers
                         if (cachedReportCategories.Any())
                         {
                             // Listeners are notified only when cached categories exist.
-                            MessagingService.Current.SendMessage("AllowReportingChanged");
-                            MessagingService.Current.SendMessage("RegionInformationChanged");
+                            MessagingService.Current.SendMessage(MessageKeys.AllowReportingChanged);
+                            MessagingService.Current.SendMessage(MessageKeys.RegionInformationChanged);
                         }
                         return cachedReportCategories;
                     }

@@ -278,8 +278,8 @@ namespace Torrito.Mobile.Afvalapp.Helpers
             {
                 AppSettings.AddOrUpdateValue(AllowReportsKey, value);
                 // Both messages are sent on every assignment, even when the value is unchanged.
-                MessagingService.Current.SendMessage("AllowReportingChanged");
-                MessagingService.Current.SendMessage("RegionInformationChanged");
+                MessagingService.Current.SendMessage(MessageKeys.AllowReportingChanged);
+                MessagingService.Current.SendMessage(MessageKeys.RegionInformationChanged);
             }
         }
 
