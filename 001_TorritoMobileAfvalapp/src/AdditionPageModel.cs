@@ -64,8 +64,7 @@ namespace Torrito.Mobile.Afvalapp
 			base.Init(initData);
 			// Init data that is not a Civilian leaves _initData null, and GetData then fails with
 			// an error that is reported as a load alert.
-			var civillian = initData as Civilian;
-      _initData = civillian;
+			_initData = initData as Civilian;
 		}
 
 		protected override async void ViewIsAppearing(object sender, EventArgs e)

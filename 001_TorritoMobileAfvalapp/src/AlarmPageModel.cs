@@ -43,7 +43,7 @@ namespace Torrito.Mobile.Afvalapp
         private ICommand pickDayTypeCommand;
         private ICommand pickTimeCommand;
         private ICommand goToSettingsCommand;
-        private ICommand reRegisterCommand;
+        private ICommand reregisterCommand;
         private ICommand openHibernationSettingsCommand;
         private string hibernationOpenSettingsDescription;
 
@@ -244,11 +244,11 @@ namespace Torrito.Mobile.Afvalapp
 
         public ICommand ReregisterCommand
         {
-            get { return reRegisterCommand; }
+            get { return reregisterCommand; }
             protected set
             {
-                if (Equals(reRegisterCommand, value)) return;
-                reRegisterCommand = value;
+                if (Equals(reregisterCommand, value)) return;
+                reregisterCommand = value;
                 RaisePropertyChanged(nameof(ReregisterCommand));
             }
         }
@@ -296,16 +296,16 @@ namespace Torrito.Mobile.Afvalapp
 
             // The steps below are Android only, so on other platforms
             // OpenHibernationSettingsCommand stays null.
-            if (Device.RuntimePlatform != "Android") return;
+            if (Device.RuntimePlatform != Device.Android) return;
 
             OpenHibernationSettingsCommand = new Command(() => { OpenHibernationSettings(); });
 
-            var api = DependencyService.Get<IAndroidInfo>().GetApiLevel();
+            var apiLevel = DependencyService.Get<IAndroidInfo>().GetApiLevel();
             // The Samsung check comes before the API level checks, so Samsung devices get their
             // own text on every API level.
             HibernationOpenSettingsDescription = (DeviceInfo.Manufacturer?.ToLower() == "samsung") ? AppResources.HibernationExemptRequestSettingsNameSamsung :
-                api >= 33 ? AppResources.HibernationExemptRequestSettingsNameApi33 :
-                api >= 31 ? AppResources.HibernationExemptRequestSettingsNameApi31 :
+                apiLevel >= 33 ? AppResources.HibernationExemptRequestSettingsNameApi33 :
+                apiLevel >= 31 ? AppResources.HibernationExemptRequestSettingsNameApi31 :
                 AppResources.HibernationExemptRequestSettingsName;
         }
 
@@ -489,14 +489,14 @@ namespace Torrito.Mobile.Afvalapp
 
         private async Task CheckAppHibernationState()
         {
-            if (Device.RuntimePlatform != "Android") return;
+            if (Device.RuntimePlatform != Device.Android) return;
             
             ShowAppHibernationWarning = await DependencyService.Get<IHibernationSettings>().HibernationIsActive();
         }
 
         private void OpenHibernationSettings()
         {
-            if (Device.RuntimePlatform != "Android") return;
+            if (Device.RuntimePlatform != Device.Android) return;
 
             DependencyService.Get<IHibernationSettings>().OpenHibernationSettings();
         }

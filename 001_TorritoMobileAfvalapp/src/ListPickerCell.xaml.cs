@@ -10,8 +10,7 @@ namespace Torrito.Mobile.Afvalapp {
 	public partial class ListPickerCell : AccessoryCell {
 		public static readonly BindableProperty IsHiddenProperty = BindableProperty.Create ("IsHidden", typeof(bool), typeof(ListPickerCell), false, BindingMode.TwoWay,
 			propertyChanged: (bindable, oldValue, newValue) => {
-				var cell = ((ListPickerCell)bindable).CellContent;
-				cell.IsVisible = !(bool)newValue;
+				((ListPickerCell)bindable).CellContent.IsVisible = !(bool)newValue;
 			});
 
 		public bool IsHidden {
@@ -103,7 +102,7 @@ namespace Torrito.Mobile.Afvalapp {
 		{
 			if(propertyName == "IsEnabled"){
 				StyleId = IsEnabled ? "disclosure" : string.Empty;
-				if(Device.RuntimePlatform == "iOS"){ 
+				if(Device.RuntimePlatform == Device.iOS){ 
 					// Replaces the XAML OnPlatform margin; enabled sets zero, not the XAML's 13.
 					TextLabel.Margin = IsEnabled ? new Thickness(0,0,0,0) : new Thickness(0, 0, 24,0);
 				}

@@ -98,8 +98,8 @@ namespace Torrito.Mobile.Afvalapp
         {
             // This is the same list instance as Items, not a copy; the Remove and Add below change
             // the bound list in place.
-            List<AlarmWasteTypeSetting> itemCopy = Items;
-            itemCopy.Remove(setting);
+            List<AlarmWasteTypeSetting> currentItems = Items;
+            currentItems.Remove(setting);
             setting.IsEnabled = !setting.IsEnabled;
 
             switch (setting.Type)
@@ -124,10 +124,10 @@ namespace Torrito.Mobile.Afvalapp
                     break;
             }
 
-            itemCopy.Add(setting);
+            currentItems.Add(setting);
             // A new sorted list is assigned so Items changes reference and raises PropertyChanged;
             // handing back the same instance would be ignored by the Equals check in the setter.
-            Items = itemCopy.OrderBy(x => x.Title).ToList();
+            Items = currentItems.OrderBy(x => x.Title).ToList();
         }
 
         private async Task GetData()

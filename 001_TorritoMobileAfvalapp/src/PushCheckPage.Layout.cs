@@ -143,7 +143,7 @@ namespace Torrito.Mobile.Afvalapp
         {
             // ProvideValue is given a null service provider, so this only works while
             // TranslateExtension never reads it.
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         private static T GetResource<T>(string key)

@@ -267,10 +267,10 @@ namespace Torrito.Mobile.Afvalapp
         private async Task CheckIsLocalPushEnabled()
         {
             CheckingIsLocalPushEnabled = true;
-            IPushNotifications iPushNotifications = DependencyService.Get<IPushNotifications>();
-            if (iPushNotifications != null)
+            IPushNotifications pushNotifications = DependencyService.Get<IPushNotifications>();
+            if (pushNotifications != null)
             {
-                IsLocalPushEnabled = await iPushNotifications.IsNativePushEnabled();
+                IsLocalPushEnabled = await pushNotifications.IsNativePushEnabled();
             }
             else
             {

@@ -598,7 +598,7 @@ namespace Torrito.Mobile.Afvalapp
 
             // On iOS the rotated stream is used so the uploaded image keeps the orientation it was
             // taken in.
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 using (var stream = _selectedPhoto.GetStreamWithImageRotatedForExternalStorage())
                 {
