@@ -30,7 +30,7 @@ namespace Torrito.Mobile.Afvalapp
             {
                 // A new Command is built on every read, so the binding gets a fresh instance each
                 // time the property is evaluated.
-                return new Command(SelectedCategory);
+                return new Command(SelectCategory);
             }
         }
 
@@ -58,15 +58,15 @@ namespace Torrito.Mobile.Afvalapp
 
             // Any init data that is not a List<UserReportCategory> yields an empty list rather
             // than an exception.
-            var reportsData = initData as List<UserReportCategory>;
+            var passedCategories = initData as List<UserReportCategory>;
 
-            if (reportsData == null)
+            if (passedCategories == null)
             {
                 categories = new ObservableCollection<UserReportCategory>();
             }
             else
             {
-                categories = new ObservableCollection<UserReportCategory>(reportsData);
+                categories = new ObservableCollection<UserReportCategory>(passedCategories);
             }
 
             Analytics.TrackEvent(LogKeys.ReportCategoryOpened,
@@ -82,7 +82,7 @@ namespace Torrito.Mobile.Afvalapp
             }
         }
 
-        private void SelectedCategory(object item)
+        private void SelectCategory(object item)
         {
             if (item == null || categories == null)
             {

@@ -109,13 +109,13 @@ namespace Torrito.Mobile.Afvalapp
             {
                 // The report page is wrapped in its own navigation container so the report form
                 // runs as a separate modal stack with its own bar colour.
-                var page = FreshPageModelResolver.ResolvePageModel<ReportPageModel>(category) as Page;
-                var navRep = new FreshNavigationContainer(page);
+                var page = FreshPageModelResolver.ResolvePageModel<ReportPageModel>(category);
+                var navigationContainer = new FreshNavigationContainer(page);
                 // The page model is taken from the resolved page's BindingContext so the modal is
                 // pushed with the same instance that was initialised with the category.
                 var reportPageModel = page.BindingContext as ReportPageModel;
-                (navRep as NavigationPage).BarBackgroundColor = ThemeColor.FromResource("MainBarColor");
-                await this.CoreMethods.PushNewNavigationServiceModal(navRep, reportPageModel, true);
+                navigationContainer.BarBackgroundColor = ThemeColor.FromResource("MainBarColor");
+                await this.CoreMethods.PushNewNavigationServiceModal(navigationContainer, reportPageModel, true);
             }
 
             openingPage = false;

@@ -52,7 +52,7 @@ namespace Torrito.Mobile.Afvalapp
                 });
             });
             
-            _reportLocationMap.MapTapped += DisposalMap_MapTapped;
+            _reportLocationMap.MapTapped += ReportLocationMap_MapTapped;
         }
 
         void MoveToSelectedPosition(bool hasLocationPermission)
@@ -68,7 +68,7 @@ namespace Torrito.Mobile.Afvalapp
 		    }
 	    }
         
-        private async void DisposalMap_MapTapped(object sender, MapTapEventArgs e)
+        private async void ReportLocationMap_MapTapped(object sender, MapTapEventArgs e)
         {
             MapHelper.AddCustomPin(_reportLocationMap, new Pin
             {

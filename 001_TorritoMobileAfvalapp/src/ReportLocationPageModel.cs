@@ -386,32 +386,32 @@ namespace Torrito.Mobile.Afvalapp
 
         private void SplitAddressAndFillFieldsForAndroid(string address)
         {
-            var addresSplit = address.Split(',');
+            var addressSplit = address.Split(',');
 
             // A single part cannot be split into street and city, so the whole text becomes the
             // street.
-            if (addresSplit.Length == 1)
+            if (addressSplit.Length == 1)
             {
                 ClearAddressFields();
                 SelectedStreet = address;
                 return;
             }
 
-            SplitAddressAndFillAddressFields(addresSplit);
+            SplitAddressAndFillAddressFields(addressSplit);
         }
 
         private void SplitAddressAndFillFieldsForIos(string address)
         {
-            var addresSplit = address.Split('\n');
+            var addressSplit = address.Split('\n');
 
-            if (addresSplit.Length == 1)
+            if (addressSplit.Length == 1)
             {
                 ClearAddressFields();
                 SelectedStreet = address;
                 return;
             }
 
-            SplitAddressAndFillAddressFields(addresSplit);
+            SplitAddressAndFillAddressFields(addressSplit);
         }
 
         private void SplitAddressAndFillAddressFields(string[] addressSplit)

@@ -347,7 +347,7 @@ namespace Torrito.Mobile.Afvalapp
         #endregion
 
         #region Fetch data
-        private async Task GetAndRefreshData(bool showLoadingHud = false, bool onlyLoadReports = false, bool isFromPullToFresh = false)
+        private async Task GetAndRefreshData(bool showLoadingHud = false, bool onlyLoadReports = false, bool isFromPullToRefresh = false)
         {
             // Set first so the refresh command is disabled even when reporting is turned off.
             IsLoading = true;
@@ -361,7 +361,7 @@ namespace Torrito.Mobile.Afvalapp
                 return;
             }
 
-            if (isFromPullToFresh)
+            if (isFromPullToRefresh)
             {
                 IsRefreshing = true;
             }
@@ -411,7 +411,7 @@ namespace Torrito.Mobile.Afvalapp
                         NumberOfReports = SortedReports.Count;
                         HasWasteCardNrAndNoReportsMessage = HasWasteCardNr && NumberOfReports == 0;
 
-                        if (isFromPullToFresh)
+                        if (isFromPullToRefresh)
                         {
                             IsRefreshing = false;
                         }
@@ -446,15 +446,12 @@ namespace Torrito.Mobile.Afvalapp
                 RegionalApi regionalApi = new RegionalApi();
                 // A null answer becomes an empty list, so a successful call with no reports clears
                 // the list instead of reaching the failure alert.
-                var reports = await regionalApi.GetUserReports(Settings.ObjectCode, Settings.SubjectCode,
+                return await regionalApi.GetUserReports(Settings.ObjectCode, Settings.SubjectCode,
                               Settings.ShowReportHistoryFromYear, App.Language) ?? new List<UserReport>();
-
-                return reports;
             }
             catch (System.Exception)
             {
-                var reports = SortedReports?.ToList();
-                return reports;
+                return SortedReports?.ToList();
             }
             finally
             {

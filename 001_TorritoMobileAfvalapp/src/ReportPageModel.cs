@@ -58,7 +58,7 @@ namespace Torrito.Mobile.Afvalapp
 
         public ReportPageModel()
         {
-            SubscribeToMessagingCenter();
+            SubscribeToMessagingService();
         }
 
         #endregion
@@ -102,7 +102,7 @@ namespace Torrito.Mobile.Afvalapp
             base.ReverseInit(returnedData);
         }
 
-        private void SubscribeToMessagingCenter()
+        private void SubscribeToMessagingService()
         {
             // Unsubscribing first keeps only this form's handler, so earlier forms are released. When
             // the location page is cancelled, the current location is dropped rather than kept.
@@ -256,7 +256,7 @@ namespace Torrito.Mobile.Afvalapp
         /// <summary>
         /// Falls back to 100 characters while no category is set.
         /// </summary>
-        public int MaxCommentsLength => _selectedCategory != null ? _selectedCategory.RemarksFieldLimit : 100;
+        public int MaxCommentsLength => _selectedCategory != null ? _selectedCategory.RemarksFieldLimit : Constants.DefaultRemarksFieldLength;
 
         #endregion
 
@@ -444,7 +444,7 @@ namespace Torrito.Mobile.Afvalapp
                     // On success the whole modal stack is popped, then "ReportCancelled" is
                     // broadcast. This is the same message CancelReport sends, so listeners treat a
                     // sent report and a cancelled one alike.
-                    var modalNavigationService = CoreMethods.PopModalNavigationService(true);
+                    CoreMethods.PopModalNavigationService(true);
                     MessagingService.Current.SendMessage(MessageKeys.ReportCancelled);
                 }
 
@@ -635,7 +635,7 @@ namespace Torrito.Mobile.Afvalapp
 
                     // Same reload and close sequence as after a successful send.
                     ReportOverviewPageModel.SkipUpdateDataOnViewAppear = false;
-                    var modalNavigationService = CoreMethods.PopModalNavigationService(true);
+                    CoreMethods.PopModalNavigationService(true);
                     MessagingService.Current.SendMessage(MessageKeys.ReportCancelled);
                 }
             });

@@ -32,27 +32,27 @@ namespace Torrito.Mobile.Afvalapp
 
         public WasteDisposalLegendPageModel()
         {
-            var platformImageName = string.Empty;
+            var platformImagePrefix = string.Empty;
             // Android image names carry a "map_" prefix; other platforms use the bare name.
             if (Device.RuntimePlatform == Device.Android)                
-                platformImageName = "map_";
+                platformImagePrefix = "map_";
             
             var itemList = new List<object> 
             {
-                new { Image = "Maps/" + platformImageName + "blik", Title = AppResources.WasteTypeCan },
-                new { Image = "Maps/" + platformImageName + "gft", Title = AppResources.WasteTypeBio },
-                new { Image = "Maps/" + platformImageName + "glas", Title = AppResources.WasteTypeGlass },
-                new { Image = "Maps/" + platformImageName + "papier", Title = AppResources.WasteTypePaper },
-                new { Image = "Maps/" + platformImageName + "pmd", Title = AppResources.WasteTypePlastic },
-                new { Image = "Maps/" + platformImageName + "rest", Title = AppResources.WasteTypeGeneral },
-                new { Image = "Maps/" + platformImageName + "textiel", Title = AppResources.WasteTypeTextile },
-                new { Image = "Maps/" + platformImageName + "luiersinco", Title = AppResources.WasteTypeDiapers }
+                new { Image = "Maps/" + platformImagePrefix + "blik", Title = AppResources.WasteTypeCan },
+                new { Image = "Maps/" + platformImagePrefix + "gft", Title = AppResources.WasteTypeBio },
+                new { Image = "Maps/" + platformImagePrefix + "glas", Title = AppResources.WasteTypeGlass },
+                new { Image = "Maps/" + platformImagePrefix + "papier", Title = AppResources.WasteTypePaper },
+                new { Image = "Maps/" + platformImagePrefix + "pmd", Title = AppResources.WasteTypePlastic },
+                new { Image = "Maps/" + platformImagePrefix + "rest", Title = AppResources.WasteTypeGeneral },
+                new { Image = "Maps/" + platformImagePrefix + "textiel", Title = AppResources.WasteTypeTextile },
+                new { Image = "Maps/" + platformImagePrefix + "luiersinco", Title = AppResources.WasteTypeDiapers }
             };
             
             // Sorted by localized title so the order follows the current language; the home entry
             // is inserted afterwards so it always stays first.
             Items = itemList.OrderBy(o => ((dynamic)o).Title).ToList();
-            Items.Insert(0, new { Image = $"Maps/" + platformImageName + "home", Title = AppResources.YourZipcode }  );
+            Items.Insert(0, new { Image = $"Maps/" + platformImagePrefix + "home", Title = AppResources.YourZipcode }  );
         }
 
         protected override void ViewIsAppearing(object sender, EventArgs e)
