@@ -25,7 +25,7 @@ namespace Torrito.Mobile.Afvalapp
                                   (arg) => !openingPage));
   
     private ICommand openPrivacyPolicyCommand;
-    public ICommand OpenPrivaycPolicyCommand =>
+    public ICommand OpenPrivacyPolicyCommand =>
       openPrivacyPolicyCommand ?? (openPrivacyPolicyCommand = new Command(
                                       async (arg) => await OpenPrivacyPolicy(),
                                       (arg) => !openingPage));
@@ -39,7 +39,7 @@ namespace Torrito.Mobile.Afvalapp
     private ICommand versionNumberCommand;
     public ICommand VersionNumberCommand =>
       versionNumberCommand ?? (versionNumberCommand = new Command(
-                                 async (arg) => await IncreaseVersionNumber(),
+                                 async (arg) => await CountVersionNumberTap(),
                                  (arg) => tapCount < 6));
   
     private ICommand emptyCacheCommand;
@@ -50,8 +50,8 @@ namespace Torrito.Mobile.Afvalapp
     {
       get
       {
-        var appVersion = DependencyService.Get<IAppVersionProvider>();
-        return appVersion != null ? $"v{appVersion.AppVersion}" : "???";
+        var versionProvider = DependencyService.Get<IAppVersionProvider>();
+        return versionProvider != null ? $"v{versionProvider.AppVersion}" : "???";
       }
     }
 
@@ -73,8 +73,7 @@ namespace Torrito.Mobile.Afvalapp
     private async System.Threading.Tasks.Task OpenPrivacyPolicy()
     {
       openingPage = true;
-      var launcherProvider = DependencyService.Get<ILauncher>();
-      await launcherProvider.OpenAsync(new Uri("https://wastecompany.example/privacyverklaring"));
+      await DependencyService.Get<ILauncher>().OpenAsync(new Uri("https://wastecompany.example/privacyverklaring"));
       openingPage = false;
     }
 
@@ -91,7 +90,7 @@ namespace Torrito.Mobile.Afvalapp
       openingPage = false;
     }
 
-    async System.Threading.Tasks.Task IncreaseVersionNumber()
+    async System.Threading.Tasks.Task CountVersionNumberTap()
     {
       tapCount++;
       if (tapCount == 6)

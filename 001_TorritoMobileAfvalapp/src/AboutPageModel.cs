@@ -106,10 +106,10 @@ namespace Torrito.Mobile.Afvalapp
         
         ShowNetworkActivityIndicator();
         var api = new RegionalApi();
-        var content = await api.GetTextsByType(ApplicationTextType.About, App.Language);
+        var texts = await api.GetTextsByType(ApplicationTextType.About, App.Language);
         // Returns null on an empty result or on no connection, which leaves HasData false; an
         // error is rethrown, so the cache keeps its text.
-        return content.Count > 0 ? content.FirstOrDefault() : null;
+        return texts.Count > 0 ? texts.FirstOrDefault() : null;
       }
       catch (Exception)
       {

@@ -19,14 +19,14 @@ namespace Torrito.Mobile.Afvalapp
     /// </summary>
     public class ContactPageModel : BasePageModel
     {
-        private HtmlWebViewSource html;
+        private HtmlWebViewSource content;
 
         public HtmlWebViewSource Content { 
-            get { return html; } 
+            get { return content; } 
             set
             {
-                if (Equals(html, value)) return;
-                html = value;
+                if (Equals(content, value)) return;
+                content = value;
                 RaisePropertyChanged(nameof(Content));
             }
         }

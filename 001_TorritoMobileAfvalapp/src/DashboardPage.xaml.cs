@@ -22,7 +22,6 @@ namespace Torrito.Mobile.Afvalapp
 
         private DataTemplate LoadDataTemplate()
         {
-            var root = this;
             // This factory runs once for every cell the list creates, so all four resource lookups
             // repeat per cell.
             return new DataTemplate(() =>
@@ -55,18 +54,18 @@ namespace Torrito.Mobile.Afvalapp
                 // PickupType is bound twice: here through an image converter, and below through a
                 // text converter.
                 image.SetBinding(Image.SourceProperty, new Binding("PickupType",
-                    converter: (IValueConverter)root.FindResource("WasteCalendarTypeToImageConverter")));
+                    converter: (IValueConverter)FindResource("WasteCalendarTypeToImageConverter")));
                 grid.Children.Add(image);
 
                 var dateLabel = new Label
                 {
-                    Style = (Style)root.FindResource("BoldLabel"),
+                    Style = (Style)FindResource("BoldLabel"),
                     LineBreakMode = LineBreakMode.TailTruncation
                 };
                 Grid.SetRow(dateLabel, 0);
                 Grid.SetColumn(dateLabel, 1);
                 dateLabel.SetBinding(Label.TextProperty, new Binding("PickupDate",
-                    converter: (IValueConverter)root.FindResource("DateToTextConverter")));
+                    converter: (IValueConverter)FindResource("DateToTextConverter")));
                 grid.Children.Add(dateLabel);
 
                 // The negative top margin pulls the type text up under the bold date, tightening
@@ -74,13 +73,13 @@ namespace Torrito.Mobile.Afvalapp
                 var typeLabel = new Label
                 {
                     Margin = new Thickness(0, -5, 0, 0),
-                    Style = (Style)root.FindResource("DefaultLabel"),
+                    Style = (Style)FindResource("DefaultLabel"),
                     LineBreakMode = LineBreakMode.TailTruncation
                 };
                 Grid.SetRow(typeLabel, 1);
                 Grid.SetColumn(typeLabel, 1);
                 typeLabel.SetBinding(Label.TextProperty, new Binding("PickupType",
-                    converter: (IValueConverter)root.FindResource("WasteCalendarTypeToTextConverter")));
+                    converter: (IValueConverter)FindResource("WasteCalendarTypeToTextConverter")));
                 grid.Children.Add(typeLabel);
 
                 return new ViewCell { View = grid };

@@ -270,7 +270,7 @@ namespace Torrito.Mobile.Afvalapp
 		{
 			get
 			{
-				return openReportsItemCommand ?? (openReportsItemCommand = new Command(async arg => await OpenReportsItem(), arg => !openingPage));
+				return openReportsCommand ?? (openReportsCommand = new Command(async arg => await OpenReports(), arg => !openingPage));
 			}
 		}
 
@@ -278,7 +278,7 @@ namespace Torrito.Mobile.Afvalapp
 		{
 			get
 			{
-				return openReportDetailItemCommand ?? (openReportDetailItemCommand = new Command(async arg => await OpenReportDetail(arg), arg => !openingPage));
+				return openReportDetailCommand ?? (openReportDetailCommand = new Command(async arg => await OpenReportDetail(arg), arg => !openingPage));
 			}
 		}
 
@@ -294,8 +294,8 @@ namespace Torrito.Mobile.Afvalapp
 		ICommand openCalendarCommand;
 		ICommand openNewsCommand;
 		ICommand openNewsItemCommand;
-		ICommand openReportsItemCommand;
-		ICommand openReportDetailItemCommand;
+		ICommand openReportsCommand;
+		ICommand openReportDetailCommand;
 
 		bool didCheckHasReports;
 		bool didSubscribePersonalInformation;
@@ -489,8 +489,7 @@ namespace Torrito.Mobile.Afvalapp
 
 				ShowNetworkActivityIndicator();
 				var api = new NsiApi();
-				var calendarItems = await api.GetWasteCalendars();
-				return calendarItems;
+				return await api.GetWasteCalendars();
 			}
 			// A failed request is rethrown, so the cache keeps the calendar it has.
 			catch (Exception) { throw; }
@@ -548,8 +547,7 @@ namespace Torrito.Mobile.Afvalapp
 
 				ShowNetworkActivityIndicator();
 				var api = new RegionalApi();
-				var newsItems = await api.GetNews(App.Language);
-				return newsItems;
+				return await api.GetNews(App.Language);
 			}
 			// A failed request is rethrown, so the cache keeps the news it has.
 			catch (Exception) { throw; }
@@ -629,9 +627,9 @@ namespace Torrito.Mobile.Afvalapp
 
 			// Seven types are possible, but at most six rows are shown; after the date sort the
 			// type with the latest next pickup is the one dropped.
-			if (newItems.Count > 6)
+			if (newItems.Count > Constants.MaxWasteItemsInCalendarList)
 			{
-				newItems = newItems.Take(6).ToList();
+				newItems = newItems.Take((int)Constants.MaxWasteItemsInCalendarList).ToList();
 			}
 
 			Device.BeginInvokeOnMainThread(() =>
@@ -692,7 +690,7 @@ namespace Torrito.Mobile.Afvalapp
 			openingPage = false;
 		}
 
-		async Task OpenReportsItem()
+		async Task OpenReports()
 		{
 			openingPage = true;
 			await CoreMethods.PushPageModel<ReportOverviewPageModel>(true);

@@ -40,25 +40,25 @@ namespace Torrito.Mobile.Afvalapp
 
 
             Analytics.TrackEvent(LogKeys.NewsDetailOpened, new System.Collections.Generic.Dictionary<string, string> {{"Title", newsDetail.Title}, {"RegionKey", Settings.RegionKey}});
-            Content = CreateHtmlSource($"<p>{ParseDate(newsDetail.StartDate)}</p><h2 style=\"margin-top:-10px\">{newsDetail.Title}</h2>{newsDetail.ContentHtml}", "padding: 15px;");
+            Content = CreateHtmlSource($"<p>{FormatDate(newsDetail.StartDate)}</p><h2 style=\"margin-top:-10px\">{newsDetail.Title}</h2>{newsDetail.ContentHtml}", "padding: 15px;");
         }
 
         /// <summary>
         /// Comparison needs StartDate to be midnight: a time part makes it match neither today nor
         /// tomorrow and falls through to the long date.
         /// </summary>
-        private object ParseDate(DateTime startDate)
+        private object FormatDate(DateTime startDate)
         {
             // Today's date at midnight, so a StartDate of today compares equal.
-            var now = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
+            var today = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
             var cultureInfo = new System.Globalization.CultureInfo(App.Language);
 
-            if (startDate == now)
+            if (startDate == today)
             {
                 return AppResources.Today;
             }
 
-            if (startDate == now.AddDays(1))
+            if (startDate == today.AddDays(1))
             {
                 return AppResources.Tomorrow;
             }

@@ -14,7 +14,7 @@ namespace Torrito.Mobile.Afvalapp
             base.OnDisappearing();
             // Clearing the selection lets the same item be tapped again after returning to this
             // page.
-            ListViewTips.SelectedItem = null;
+            ListViewNews.SelectedItem = null;
         }
     }
 }

@@ -24,8 +24,7 @@ namespace Torrito.Mobile.Afvalapp
                 {
                     try
                     {
-                        var u = new System.Uri(e.Url);
-                        DependencyService.Get<ILauncher>(DependencyFetchTarget.GlobalInstance).OpenAsync(u);
+                        DependencyService.Get<ILauncher>(DependencyFetchTarget.GlobalInstance).OpenAsync(new System.Uri(e.Url));
                     }
                     catch { }
                     e.Cancel = true;
@@ -34,8 +33,7 @@ namespace Torrito.Mobile.Afvalapp
                 {
                     try
                     {
-                        System.Uri u = new System.Uri(e.Url);
-                        DependencyService.Get<ILauncher>(DependencyFetchTarget.GlobalInstance).OpenAsync(u);
+                        DependencyService.Get<ILauncher>(DependencyFetchTarget.GlobalInstance).OpenAsync(new System.Uri(e.Url));
                     }
                     catch { }
                     e.Cancel = true;

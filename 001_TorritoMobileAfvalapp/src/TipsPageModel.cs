@@ -117,10 +117,10 @@ namespace Torrito.Mobile.Afvalapp
                 ShowNetworkActivityIndicator();
 
                 var api = new RegionalApi();
-                var items = await api.GetTips(App.Language);
+                var tips = await api.GetTips(App.Language);
                 // A forced reload is cleared only after the API call succeeds.
                 ForceReload = false;
-                return items;
+                return tips;
             }
             catch (Exception)
             {
